@@ -259,7 +259,7 @@ public class GameManager : MonoBehaviour
         {
             if (!unit.isOutOfLevel)
             {
-                if (unit.unitDatas.unitType == UnitDatas.UnitType.Node)
+                if (unit.unitDatas.unitType == Unit.UnitType.node)
                 {
                     remainingUnit.Add(unit);
                 }
@@ -523,7 +523,7 @@ public class GameManager : MonoBehaviour
     {
         foreach (KeyValuePair<string, Unit> kV in TeamManager.Tm.unitDictPlayer)
         {
-            if (!kV.Value.isOutOfLevel && kV.Value.unitDatas.unitType != UnitDatas.UnitType.Node)
+            if (!kV.Value.isOutOfLevel && kV.Value.unitDatas.unitType != Unit.UnitType.node)
             {
                 kV.Value.unitConvert.ClearAlertDisbandUnit();
                 kV.Value.unitLinkRay.ToggleAlert(false);
@@ -545,7 +545,7 @@ public class GameManager : MonoBehaviour
 
         foreach (KeyValuePair<string, Unit> kP in UnitsManager.Um.unitListGlobal)
         {
-            if (kP.Value.unitDatas.unitFaction == UnitDatas.UnitFaction.Player)
+            if (kP.Value.unitDatas.unitFaction == Unit.UnitFaction.player)
             {
                 curTileListDone.Clear();
                 curTileListNext.Clear();
@@ -589,7 +589,7 @@ public class GameManager : MonoBehaviour
 
         if(tile.UnitId != null)
         {
-            if(UnitsManager.Um.unitListGlobal[tile.UnitId].unitDatas.unitFaction == UnitDatas.UnitFaction.Player && UnitsManager.Um.unitListGlobal[tile.UnitId].unitDatas.unitFaction == unit.unitDatas.unitFaction)
+            if(UnitsManager.Um.unitListGlobal[tile.UnitId].unitDatas.unitFaction == Unit.UnitFaction.player && UnitsManager.Um.unitListGlobal[tile.UnitId].unitDatas.unitFaction == unit.unitDatas.unitFaction)
             {
                 factor += Mathf.Ceil(UnitsManager.Um.unitListGlobal[tile.UnitId].DefenseStrengthBase / depthFactor);
             }      
@@ -869,7 +869,7 @@ public class GameManager : MonoBehaviour
         // Move and Respawn cost no energy, and only player-faction actors pay.
         if (unitAction.actionType != UnitAction.ActionType.Move &&
             unitAction.actionType != UnitAction.ActionType.Respawn &&
-            unit.unitDatas.unitFaction == UnitDatas.UnitFaction.Player)
+            unit.unitDatas.unitFaction == Unit.UnitFaction.player)
         {
             unit.ConsumeEnergy(unitAction.actionType);
         }

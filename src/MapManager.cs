@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using PriorityQueue;
+using Priority_Queue;
 using DG.Tweening;
 
 /// <summary>
@@ -333,7 +333,7 @@ public class MapManager : MonoBehaviour
 
             tilesPossibl.Remove(u);
             
-            if (!u.blocking || (u.GetTileItem() != null && u.GetTileItem().itemDatas.itemType == Item.ItemTypes.DOOR))
+            if (!u.blocking || (u.GetTileItem() != null && u.GetTileItem().itemDatas.itemType == ItemDatas.ItemType.door))
             {
                 if(isSource == true)
                 {

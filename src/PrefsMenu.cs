@@ -22,10 +22,9 @@ public class PrefsMenu : MonoBehaviour
         // Values are set before the listeners are added, so loading them does not write back.
         mouseSensitivitySlider.onValueChanged.AddListener(delegate { ValueChangeCheck(); });
         padSensitivitySlider.value = RootManager.Rm.PadSensitivity;
-        // Pad and keyboard sliders share the same handler, which stores only the mouse value.
-        padSensitivitySlider.onValueChanged.AddListener(delegate { ValueChangeCheck(); });
+        padSensitivitySlider.onValueChanged.AddListener(v => RootManager.Rm.PadSensitivity = v);
         keyboardSensitivitySlider.value = RootManager.Rm.KeyboardSensitivity;
-        keyboardSensitivitySlider.onValueChanged.AddListener(delegate { ValueChangeCheck(); });
+        keyboardSensitivitySlider.onValueChanged.AddListener(v => RootManager.Rm.KeyboardSensitivity = v);
 
         
         //CREATES RESOLUTION (FOR KEYBOARD CONTROLLERS MOSTLY)

@@ -16,7 +16,7 @@ public class TeamDatas
     public float energyCur = 20;
     public int cells = 0;
     public int companionSlots = 0;
-    public float nodeUpgradeConvert = 1.0f;
+    public float nodeUpgradeConvert = 0f;
     public float nodeUpgradeMoveTile = 0f;
     public List<PluginCollectedItem> collectedPlugins = new List<PluginCollectedItem>();
     public bool stickyGroupAi = false;
@@ -155,8 +155,7 @@ public class TeamManager : MonoBehaviour {
             {
                 teamDatas.energyCur = teamDatas.energyCap;
             }
-            // The UI gets the value as passed, not the clamped one, so 25 with cap 20 shows 25.
-            GameManager.Gm.uIRessourcesAmount.SetRessourcesUICur(value);
+            GameManager.Gm.uIRessourcesAmount.SetRessourcesUICur(teamDatas.energyCur);
 
             //Alerts
             if(value < suppliesAlert)
@@ -265,7 +264,7 @@ public class TeamManager : MonoBehaviour {
         }
         else
         {
-            PluginCollectedItem pluginItem = new PluginCollectedItem( blueprint.blueprintType );
+            PluginCollectedItem pluginItem = new PluginCollectedItem( blueprint.blueprintType, null );
             teamDatas.collectedPlugins.Add( pluginItem );
 
             CanvasManager.Can.btnUnitconfig.GetComponent<UIButtonHud>().SetBlink(true);
@@ -280,11 +279,11 @@ public class TeamManager : MonoBehaviour {
         // slotIndex stays -1 and that is passed on.
         if (slotIndex < 0)
         {
-            if (unitDictPlayer[unitId].GetComponent<Unit>().unitDatas.pluginsActive[0] == Unit.PluginSet.none)
+            if (unitDictPlayer[unitId].GetComponent<Unit>().unitDatas.pluginsActive[0] == ItemBlueprint.BlueprintType.none)
             {
                 slotIndex = 0;
             }
-            else if (unitDictPlayer[unitId].GetComponent<Unit>().unitDatas.pluginsActive[1] == Unit.PluginSet.none)
+            else if (unitDictPlayer[unitId].GetComponent<Unit>().unitDatas.pluginsActive[1] == ItemBlueprint.BlueprintType.none)
             {
                 slotIndex = 1;
             }

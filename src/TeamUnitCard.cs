@@ -209,7 +209,7 @@ public class TeamUnitCard : MonoBehaviour
     public void PointerClick(){
         // Selecting from the card is allowed only when no action is running or the current one is
         // a preparation.
-        if(GameManager.Gm.currentUnitAction == null || GameManager.Gm.currentUnitAction.actionType == UnitAction.ActionType.Preparation)
+        if(GameManager.Gm.currentUnitAction == null || GameManager.Gm.currentUnitAction.actionType == UnitAction.ActionType.None)
         {
             EventManager.SelectUnit(thisUnit);
         }

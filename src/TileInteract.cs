@@ -53,8 +53,8 @@ public class TileInteract : MonoBehaviour
             {
                 UnitsManager.Um.unitListGlobal[thisTile.UnitId].unitInteract.SetOverActive(true);
 
-                // Invaders get the card over state instead of a scan card.
-                if(UnitsManager.Um.unitListGlobal[thisTile.UnitId].unitDatas.unitFaction != UnitDatas.UnitFaction.invader)
+                // Player units get the card over state instead of a scan card.
+                if(UnitsManager.Um.unitListGlobal[thisTile.UnitId].unitDatas.unitFaction != Unit.UnitFaction.player)
                     CanvasManager.Can.SelectUnitScanCard(UnitsManager.Um.unitListGlobal[thisTile.UnitId], true);
                 else
                     CanvasManager.Can.SetCardOver(UnitsManager.Um.unitListGlobal[thisTile.UnitId].unitDatas.unitId);

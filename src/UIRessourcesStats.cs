@@ -61,9 +61,7 @@ public class UIRessourcesStats : MonoBehaviour
     /// </summary>
     public void SetCellsUICur(int val) {
         int curChildCount = cGridCur.transform.childCount;
-        // val/2 is integer division here, so odd counts round down before RoundToInt: 7 gives 3
-        // cells, not 4 as the float gauges would.
-        int newChildCount = Mathf.RoundToInt(val/2);
+        int newChildCount = Mathf.RoundToInt(val / 2f);
 
         if (newChildCount > curChildCount) {
             for (int i = newChildCount - curChildCount; i > 0; i--) {

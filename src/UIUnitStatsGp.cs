@@ -111,8 +111,8 @@ public class UIUnitStatsGp : MonoBehaviour
 
 
         SetDisplayedValue(structure, unit.CurrentLifePoints, 10);
-        // Hits are measured against current life, so the bar shows wounds as a fraction of it.
-        SetDisplayedValue(hits, unit.Wounds, unit.CurrentLifePoints);
+        // Hits are measured against total life, so the bar shows wounds as a fraction of it.
+        SetDisplayedValue(hits, unit.Wounds, unit.LifePoints);
         SetDisplayedValue(mouvement_dist, unit.MoveDistance, 10);
         SetDisplayedValue(mouvement_strength, unit.MoveStrength, 5);
         SetDisplayedValue(view, unit.ViewDistance, 10);

@@ -215,10 +215,9 @@ public class Unit : MonoBehaviour
                 woundsMarker.SetActive(false);
                 gameObject.GetComponent<UnitAudio>().StopDamaged();
             }
-            // The marker size is a percentage of life points; it divides by the base lifePoints
-            // field, not by LifePoints, so plugin life bonuses do not shrink it. Example: 1 wound
-            // on 3 life gives about 33.3.
-            woundsMarker.GetComponent<RectTransform>().sizeDelta = new Vector2((100 * value) / lifePoints, (100 * value) / lifePoints);
+            // The marker size is a percentage of life points. Example: 1 wound on 3 life gives
+            // about 33.3.
+            woundsMarker.GetComponent<RectTransform>().sizeDelta = new Vector2((100 * value) / LifePoints, (100 * value) / LifePoints);
             unitDatas.wounds = value;
             TeamManager.Tm.TestIfAlertLeaking();
         }
@@ -1503,7 +1502,7 @@ public class Unit : MonoBehaviour
     }
 
     /// <summary>
-    /// When removing, the slot is cleared but the mesh is still looked up from the type passed in.
+    /// When removing, the slot is cleared and its mesh is looked up from the cleared slot.
     /// </summary>
     public void CompanionUpgrade(ItemBlueprint.BlueprintType type, int slotIndex, bool adding = true)
     {
@@ -1516,7 +1515,7 @@ public class Unit : MonoBehaviour
             unitDatas.pluginsActive[slotIndex] = ItemBlueprint.BlueprintType.none;
         }
         DisplayUpgradeEffect();
-        CompanionPlugMeshesUpgrade(slotIndex, type);
+        CompanionPlugMeshesUpgrade(slotIndex, unitDatas.pluginsActive[slotIndex]);
 
         // The selected unit's tile actions are rebuilt so the new plugin stats apply straight
         // away.

@@ -208,7 +208,7 @@ public class UnitAI : MonoBehaviour
 
 		Item curItem = null;
 		Tile startTile = thisUnit.Tile;
-		PriorityQueue.SimplePriorityQueue<Tile> BFS = new PriorityQueue.SimplePriorityQueue<Tile>();
+		Priority_Queue.SimplePriorityQueue<Tile> BFS = new Priority_Queue.SimplePriorityQueue<Tile>();
 		BFS.Enqueue(startTile, 0);
 		Dictionary<Tile, float> distDict = new Dictionary<Tile, float>();
 		foreach (Tile tile in MapManager.Map.mapTiles)
@@ -547,6 +547,7 @@ public class UnitAI : MonoBehaviour
 		decoyTile = null;
 
 		thisUnit.stressedState = false;
+		thisUnit.AgrassiveState = false;
 		// Set before any branch; it is expected to be cleared by the action or down time that
 		// follows.
 		thisUnit.actionActive = true;
@@ -591,6 +592,7 @@ public class UnitAI : MonoBehaviour
 				if (!string.IsNullOrEmpty(uaa.tile.UnitId) && AggroMotivationCheck(UnitsManager.Um.unitListGlobal[uaa.tile.UnitId], uaa.action) > 0)
 				{
 					thisUnit.stressedState = true;
+					thisUnit.AgrassiveState = true;
 					aggroTile = uaa.tile;
 					thisUnitMovement.faceAction(aggroTile);
 
@@ -697,9 +699,7 @@ public class UnitAI : MonoBehaviour
 			if (attractAttemptCounter <= 0)
 			{
 				attractAttemptCounter = attractAttemptMax;
-				// Random.Range with ints excludes the upper bound, so the last attraction tile is
-				// never picked unless it is the only one.
-				int targetIndex = Random.Range(0, thisUnit.unitDatas.attractionTiles.Count - 1);
+				int targetIndex = Random.Range(0, thisUnit.unitDatas.attractionTiles.Count);
 				thisUnit.unitDatas.targetTile = thisUnit.unitDatas.attractionTiles[targetIndex];
 				thisUnit.unitDatas.attractionTiles.RemoveAt(targetIndex);
 				thisUnit.unitDatas.attractionTilesBackup.Add(thisUnit.unitDatas.targetTile);
@@ -740,9 +740,7 @@ public class UnitAI : MonoBehaviour
 			}
 			else 
 			{
-				// Same exclusive bound: the farthest candidate is never the random pick unless
-				// only one remains.
-				moveTarget = moveTargets[UnityEngine.Random.Range(0, moveTargets.Count - 1)];
+				moveTarget = moveTargets[UnityEngine.Random.Range(0, moveTargets.Count)];
 			}
 			thisUnitMovement.MoveUnitTo(moveTarget);
 			GameManager.Gm.UpdateUnitsRelations();
