@@ -1,0 +1,110 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Cinemachine;
+using DG.Tweening;
+
+/// <summary>
+/// As ItemEnergyTower, driven by the entropy end pieces, with its own flag mainKeyActiveEntropy.
+/// </summary>
+public class ItemEntropyTower : MonoBehaviour
+{
+    private IEnumerator ActiovationCoroutine;
+
+    [Header("Refs")]
+    [SerializeField] private List<GameObject> pathLight = new List<GameObject>();
+    [SerializeField] private GameObject topLight;
+    [SerializeField] private GameObject rotatingLightOff;
+    [SerializeField] private GameObject rotatingLightOn;
+
+    [SerializeField] private CanvasGroup elementPictCanvasGroup;
+    [SerializeField] private RectTransform elementPictRectTransform;
+
+    [SerializeField] private CinemachineVirtualCamera vCam;
+    [SerializeField] private Transform vCamTarget;
+
+    [Header("Settings")]
+    [SerializeField] private ItemPortal exitPortal;
+
+    [Header("ReadOnly")]
+    [SerializeField] private int totalActivePaths;
+    [SerializeField] private bool towerIsActive;
+    [SerializeField] private List<bool> pathActive = new List<bool>();
+
+    private void OnDisable() {
+        if(ActiovationCoroutine != null) { StopCoroutine(ActiovationCoroutine); }
+    }
+
+    public void UpdateActivePaths(int pathId, bool b){
+        // pathId must be within pathActive; an out-of-range id throws.
+        pathActive[pathId] = b;
+
+        totalActivePaths = 0;
+        foreach (var p in pathActive)
+        {
+            if(p){totalActivePaths ++;}
+        }
+
+        for (int i = 0; i < pathLight.Count; i++)
+        {
+            pathLight[i].SetActive(i < totalActivePaths);
+        }
+
+        if(!towerIsActive && totalActivePaths == pathLight.Count) {
+            rotatingLightOff.SetActive(false);
+            rotatingLightOn.SetActive(true);
+            towerIsActive = true;
+            topLight.SetActive(true);
+
+            // The saved flag already being true means activation was seen before, so the camera
+            // animation is skipped.
+            if(!SaveManager.Sm.GetGlobalDataItem("mainKeyActiveEntropy").isActive){
+                SaveManager.Sm.GetGlobalDataItem("mainKeyActiveEntropy").isActive = true;
+                // activation animation
+                if(ActiovationCoroutine != null) { StopCoroutine(ActiovationCoroutine); }
+                ActiovationCoroutine = ActiveStateAnim();
+                StartCoroutine(ActiovationCoroutine);
+            }else{
+                // if already activate , don't play anim again
+                SetStateImmediately(true);
+            }
+            
+            exitPortal.CheckOperationalState();
+
+        }
+
+        // Not chained with else: the branch above sets the same conditions false, so both never
+        // run in one call.
+        if (towerIsActive && totalActivePaths != pathLight.Count) {
+            SetStateImmediately(false);
+            exitPortal.CheckOperationalState();
+        }
+    }
+
+    private void SetStateImmediately(bool isOn)
+    {
+        // Zero-duration tweens snap the icon to full alpha and scale, including when switching
+        // off.
+        elementPictCanvasGroup.DOFade(1, 0f);
+        elementPictRectTransform.DOScale(1f, 0f);
+        rotatingLightOff.SetActive(!isOn);
+        rotatingLightOn.SetActive(isOn);
+        towerIsActive = isOn;
+        topLight.SetActive(isOn);
+        SaveManager.Sm.GetGlobalDataItem("mainKeyActiveEntropy").isActive = isOn;
+    }
+
+    public IEnumerator ActiveStateAnim()
+    {
+        vCam.Priority = 11;
+        CameraManager.Cam.SetDofTranformTarget(vCamTarget);
+        elementPictCanvasGroup.alpha = 0;
+        elementPictRectTransform.DOScale(0.5f, 0);
+        yield return new WaitForSeconds(2);
+        elementPictCanvasGroup.DOFade(1, 0.8f).SetEase(Ease.OutQuad);
+        elementPictRectTransform.DOScale(1f, 0.8f).SetEase(Ease.OutBack);        
+        yield return new WaitForSeconds(1.2f);
+        CameraManager.Cam.SetDofTranformTarget(null);
+        vCam.Priority = 0;
+    }
+}

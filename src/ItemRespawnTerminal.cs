@@ -1,0 +1,63 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class ItemRespawnTerminal : MonoBehaviour
+{
+    private Item thisItem;
+
+    void Awake()
+    {
+        thisItem = gameObject.GetComponent<Item>();
+    }
+
+    /// <summary>
+    /// Spends a cell to bring the last unit lost in this level back as a companion, in a new
+    /// vessel (unhurt, no plugins) on a free tile next to the terminal.
+    /// </summary>
+    public void UseCell()
+    {
+        List<UnitDatas> unitsLost = SaveManager.Sm.curSavedLevel.levelUnitsLost;
+
+        if (TeamManager.Tm.teamDatas.cells <= 0)
+        {
+            DialogboxManager.Dm.AddMessageStack(new string[] { "409" });
+            return;
+        }
+        if (unitsLost.Count == 0)
+        {
+            DialogboxManager.Dm.AddMessageStack(new string[] { "407" });
+            return;
+        }
+
+        Tile tile = null;
+        foreach (Tile neighbour in thisItem.tile.neighbours)
+        {
+            if (neighbour.UnitId == null && !neighbour.blocking)
+            {
+                tile = neighbour;
+                break;
+            }
+        }
+        if (tile == null) { return; }
+
+        UnitDatas echo = unitsLost[unitsLost.Count - 1];
+        unitsLost.Remove(echo);
+        echo.wounds = 0;
+        echo.pluginsActive = new ItemBlueprint.BlueprintType[2];
+
+        GameObject unitObj = Instantiate(GameManager.Gm.prefab_unit, tile.transform.position, Quaternion.identity);
+        unitObj.transform.SetParent(GameManager.Gm.unitsCont.transform);
+        unitObj.SetActive(true);
+
+        Unit unit = unitObj.GetComponent<Unit>();
+        unit.unitDatas = echo;
+        unit.InitUnit(echo.unitId);
+        unit.isLive = true;
+
+        TeamManager.Tm.teamDatas.cells--;
+        TeamManager.Tm.UpdateTeamStatsDisplay();
+        CanvasManager.Can.UpdateTeamCardEmpty();
+        GameManager.Gm.UpdateUnitsRelations(false);
+        DialogboxManager.Dm.AddMessageStack(new string[] { "408" });
+    }
+}

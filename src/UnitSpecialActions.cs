@@ -1,0 +1,57 @@
+using UnityEngine;
+
+/// <summary>
+/// Terrain actions of two enemy types: the giant bug levels the tiles around it, as Flatten does,
+/// and the sentry prime moves a blue tile to reach its target, as Movetile does.
+/// </summary>
+public class UnitSpecialActions : MonoBehaviour
+{
+    private Unit thisUnit;
+
+    private void Awake()
+    {
+        thisUnit = GetComponent<Unit>();
+    }
+
+    /// <summary>
+    /// True while a blue neighbour is not level with the bug's own tile.
+    /// </summary>
+    public bool GiantBugIsNotAlign()
+    {
+        foreach (Tile tile in thisUnit.Tile.neighbours)
+        {
+            if (tile.tileDatas.tileType == Tile.TileType.BLUE && !Mathf.Approximately(tile.tileDatas.Y, thisUnit.Tile.tileDatas.Y))
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Levels the blue neighbours to the bug's tile, converted from world Y into steps as
+    /// GameManager's FlattenTile does. The caller has started the down time.
+    /// </summary>
+    public void GiantBugAlignTile()
+    {
+        foreach (Tile tile in thisUnit.Tile.neighbours)
+        {
+            if (tile.tileDatas.tileType == Tile.TileType.BLUE)
+            {
+                tile.SetStepLevel(thisUnit.Tile.tileDatas.Y / MapManager.Map.tileStep, true);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Moves the target tile towards the sentry's own height by at most the two steps of a Movetile
+    /// action. The caller starts no down time, so this does.
+    /// </summary>
+    public void SentryMoveTile(Tile target)
+    {
+        thisUnit.unitMovement.faceAction(target);
+        float steps = (thisUnit.Tile.tileDatas.Y - target.tileDatas.Y) / MapManager.Map.tileStep;
+        target.SetStepLevel(Mathf.Clamp(steps, -2, 2));
+        thisUnit.InitiateDownTime(thisUnit.unitAI.actionDelayValue[UnitAI.ActionDelayType.DEFAULT]);
+    }
+}
