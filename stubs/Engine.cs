@@ -27,7 +27,11 @@ namespace UnityEngine
 
         public static void RegisterScene(string name, Action build) => builders[name] = build;
 
-        public static void Boot(string sceneName) => LoadSingle(sceneName);
+        public static void Boot(string sceneName)
+        {
+            LoadSingle(sceneName);
+            RunDestroys();
+        }
 
         public static void Tick(float dt = 1f / 30f)
         {
@@ -47,6 +51,7 @@ namespace UnityEngine
             var ops = sceneOps.ToArray();
             sceneOps.Clear();
             foreach (var op in ops) op();
+            if (ops.Length > 0) RunDestroys();   // what a load's Awake destroyed is gone before the next frame
         }
 
         public static void Reset()
@@ -63,6 +68,7 @@ namespace UnityEngine
             SceneResolver = null; QuitRequested = false; frame = 0;
             Time.time = Time.deltaTime = Time.unscaledDeltaTime = 0; Time.timeScale = 1;
             Screen.SetResolution(1920, 1080, true);
+            PlayerPrefs.floats = null;   // the file is kept, read again
         }
 
         public static GameObject CreatePrefab(string name) => new GameObject(name, typeof(Transform), true);
@@ -231,7 +237,7 @@ namespace UnityEngine
                     x.destroyed = true;
                     foreach (var c in x.comps) c.destroyed = true;
                 }
-                g.transform.parentT?.children.Remove(g.transform);
+                g.transform.parentT?.children.RemoveAll(x => ReferenceEquals(x, g.transform));
             }
             else if (obj is Component c && !(c is Transform))
             {
@@ -241,8 +247,8 @@ namespace UnityEngine
                     StopAll(mb);
                     if (mb.awoken) Call(mb, "OnDestroy");
                 }
+                c.go.comps.RemoveAll(x => ReferenceEquals(x, c));
                 c.destroyed = true;
-                c.go.comps.Remove(c);
             }
             else obj.destroyed = true;
         }
@@ -596,7 +602,7 @@ namespace UnityEngine
 
     public static class PlayerPrefs
     {
-        static Dictionary<string, float> floats;
+        internal static Dictionary<string, float> floats;
 
         static string FilePath => Path.Combine(Environment.GetEnvironmentVariable("PLAYERPREFS_DIR") is string d && d != ""
             ? d : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".config", "tactics-standin"), "playerprefs.txt");

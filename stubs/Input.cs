@@ -30,6 +30,7 @@ namespace UnityEngine.InputSystem
 
         internal static void NextFrame()
         {
+            if (controls.Count == 0) { _ = Mouse.current; _ = Keyboard.current; }
             delta = mouse - position;
             position = mouse;
             foreach (var c in controls) c.Next();

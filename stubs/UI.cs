@@ -115,7 +115,7 @@ namespace UnityEngine.EventSystems
         static EventSystem _current;
         public static EventSystem current { get => _current ?? (_current = new EventSystem()); set => _current = value; }
 
-        // active graphics under the point whose canvas groups block raycasts, topmost (last in hierarchy order) first
+        // active graphics under the point whose canvas groups block raycasts (and canvases are enabled), topmost (last in hierarchy order) first
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
             raycastResults.Clear();
@@ -147,6 +147,8 @@ namespace UnityEngine.EventSystems
             {
                 var cg = t.go.GetComponent<CanvasGroup>();
                 if (cg != null && cg.enabled && !cg.blocksRaycasts) return false;
+                var canvas = t.go.GetComponent<Canvas>();
+                if (canvas != null && !canvas.enabled) return false;
             }
             return true;
         }
