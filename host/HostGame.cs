@@ -1,5 +1,5 @@
 // The start: boots the first scene, runs frames and plays typed commands as a user's input.
-// Commands: wait SECONDS | click NAME | type TEXT | key K | hold K SECONDS | slider NAME VALUE | hover C R
+// Commands: wait SECONDS | click NAME | type TEXT | key K | hold K|lmb SECONDS [show] | slider NAME VALUE | hover C R
 //           | act C R [ACTION] | orbit DX DY | show | quit
 using System;
 using System.Collections.Generic;
@@ -79,12 +79,15 @@ public static class HostGame
                 case "key": Press(ParseKey(a[1])); return "";
                 case "hold":
                     {
-                        Key k = ParseKey(a[1]);
-                        Down(k);
+                        // "hold lmb SECONDS" holds the left button where the pointer is; a last word "show" shows before release
+                        bool mouse = a[1] == "lmb";
+                        Key k = mouse ? Key.None : ParseKey(a[1]);
+                        if (mouse) EngineHost.SetMouseButton(0, true); else Down(k);
                         Run(Math.Max(1, (int)Math.Round(F(a[2]) * 30)));
-                        EngineHost.SetKey(k, false);
+                        string shown = a.Length > 3 && a[3] == "show" ? Show() : "";
+                        if (mouse) EngineHost.SetMouseButton(0, false); else EngineHost.SetKey(k, false);
                         Run(1);
-                        return "";
+                        return shown;
                     }
                 case "slider":
                     {
@@ -112,9 +115,15 @@ public static class HostGame
                 default: return "unknown command: " + a[0] + "\n";
             }
         }
-        catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
+        catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException)
         {
             return "bad command: " + line + " (" + e.Message + ")\n";
+        }
+        catch (Exception e)
+        {
+            // a script's exception in a click or a key binding is logged, as the engine logs it, and play goes on
+            Console.Error.WriteLine("Exception: " + e);
+            return "";
         }
     }
 
@@ -131,7 +140,7 @@ public static class HostGame
             case "return": return Key.Enter;
             case "esc": return Key.Escape;
         }
-        return Enum.Parse<Key>(k, true);
+        return Enum.TryParse(k, true, out Key key) ? key : throw new FormatException("unknown key " + k);
     }
 
     static void Down(Key k)
@@ -183,6 +192,9 @@ public static class HostGame
                     if (string.Equals(t.name, action, StringComparison.OrdinalIgnoreCase)) btn = t;
             if (btn == null || btn.GetComponent<OverActionButton>().zoomState == OverActionButton.ZoomState.INACTIVE)
             {
+                // drag down into the ring's abort zone, so that nothing is done
+                EngineHost.SetMousePosition(Mouse.current.position.ReadValue() + new Vector2(0, -300));
+                Run(2);
                 EngineHost.SetMouseButton(0, false);
                 Run(2);
                 return "no " + action + " on " + c + " " + r + "\n";
@@ -310,7 +322,8 @@ public static class HostGame
                 var line = new StringBuilder($"  {c} {r} h{Mathf.RoundToInt(t.tileDatas.Y / MapManager.Map.tileStep)} {t.tileDatas.tileType.ToString().ToLowerInvariant()} {(t.isDisplayed ? "seen" : "fog")}");
                 if (t.UnitId != null && UnitsManager.Um.unitListGlobal.TryGetValue(t.UnitId, out Unit u) && u)
                     line.Append($" | unit {u.unitDatas.unitId} {u.unitDatas.unitType} {u.unitDatas.unitFaction} wounds {u.Wounds}"
-                                + (u.unitDatas.isFrozen ? " frozen" : "") + (GameManager.Gm.selectedUnit == u ? " selected" : ""));
+                                + (u.unitDatas.isFrozen ? " frozen" : "") + (u.unitDatas.unitType == Unit.UnitType.companion && u.StickyAi ? " following" : "")
+                                + (GameManager.Gm.selectedUnit == u ? " selected" : ""));
                 if (t.itemId != null && GameManager.Gm.itemList.TryGetValue(t.itemId, out Item it) && it)
                     line.Append($" | item {it.itemDatas.itemId} {it.itemDatas.itemType}" + (it.itemDatas.isUsed ? " used" : "")
                                 + (it.itemDatas.itemType == ItemDatas.ItemType.portal ? (it.itemDatas.isOperational ? " operational" : " closed") : ""));
@@ -324,17 +337,6 @@ public static class HostGame
                           + string.Join(",", td.collectedPlugins.Select(p => p.type + (p.unitId != null ? ">" + p.unitId : ""))));
             sb.AppendLine("selected " + (GameManager.Gm.selectedUnit ? GameManager.Gm.selectedUnit.unitDatas.unitId : "none")
                           + (GameManager.Gm.gameIsPaused ? "  paused" : ""));
-        }
-        if (PointersManager.Pm)
-        {
-            var hits = new List<RaycastResult>();
-            EventSystem.current.RaycastAll(new PointerEventData(EventSystem.current) { position = Mouse.current.position.ReadValue() }, hits);
-            sb.AppendLine("DEBUG pointer " + PointersManager.Pm.currentCursorType + " overUi " + PointersManager.Pm.cursorIsOverUi + " clicked " + PointersManager.Pm.buttonClicked
-                + " hits " + string.Join(",", hits.Select(h => h.gameObject.transform.parent.name)));
-            var tt = (Tile)B.Get(CanvasManager.Can.overActionMenu, "targetTile");
-            sb.AppendLine("DEBUG acts " + string.Join(" ", MapManager.Map.mapTiles.Where(x => x.unitActionsList.Count > 0).Select(x => x.name.Substring(5) + ":" + string.Join("+", x.unitActionsList.Select(a => a.actionType)))));
-            if (tt) sb.AppendLine("DEBUG target " + tt.name + " actions " + string.Join(",", tt.unitActionsList.Select(x => x.actionType)) + " moving " + GameManager.Gm.selectedUnit.unitMovement.IsMoving
-              + " active " + B.Get(CanvasManager.Can.overActionMenu, "isActive") + " had " + B.Get(CanvasManager.Can.overActionMenu, "hadAction") + " def " + B.Get(CanvasManager.Can.overActionMenu, "defaultActionType"));
         }
         if (CameraManager.Cam)
         {

@@ -269,6 +269,7 @@ public class OverActionMenu : MonoBehaviour
                 // An unaffordable choice is dropped, so EndDotSelection treats it like no action.
                 if(notEnoughRess)
                 {
+                    AlertMessage();
                     unitAction = null;
                 }
                 
