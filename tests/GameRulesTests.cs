@@ -107,7 +107,7 @@ unit vessel errand neutral 3 2
         Assert.Equal(2f, Tm.EnergyCur);
 
         Tm.EnergyCur = 3;
-        Do("act 2 3 MoveTileUp");
+        System.Console.WriteLine("DBG1 " + Do("act 2 3 MoveTileUp") + HostGame.Show().Split('\n').Where(l => l.Contains("DEBUG") || l.Contains("energy") || l.Contains(" 2 3 ")).Aggregate("", (a, b) => a + "\n" + b));
         Assert.Equal(1f, Tile(2, 3).tileDatas.Y);
         Assert.Equal(1f, Tm.EnergyCur);
     }
