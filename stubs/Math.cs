@@ -174,6 +174,7 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random rng = new System.Random();
+        public static void InitState(int seed) => rng = new System.Random(seed);
         public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
         // max excluded, as Unity's
         public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);

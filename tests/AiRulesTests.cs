@@ -98,11 +98,8 @@ unit guard sentry enemy 5 5
         Assert.Equal(0f, lure.Wounds);
     }
 
-    [Fact]
-    public void AnIdleSentryWalksItsPatrolAndStartsItOver()
-    {
-        // the sentry is walled off from the node, with one patrol tile
-        NewGame(Levels(("level_00A", @"
+    // The sentry is walled off from the node. Its patrol tile 12 4 holds an item it may not wander onto.
+    const string PatrolLevel = @"
 map
 b0 b0 b0 b0 b0 b0 k0 b0 b0 b0 b0 b0 b0
 b0 b0 b0 b0 b0 b0 k0 b0 b0 b0 b0 b0 b0
@@ -112,8 +109,13 @@ b0 b0 b0 b0 b0 b0 k0 b0 b0 b0 b0 b0 b0
 b0 b0 b0 b0 b0 b0 k0 b0 b0 b0 b0 b0 b0
 end
 spawn 1 1
-unit guard sentry enemy 9 2 patrol=12,4
-")));
+item mark cell 12 4 npcforbidden
+unit guard sentry enemy 9 2 patrol=";
+
+    [Fact]
+    public void AnIdleSentryWalksItsPatrolAndStartsItOver()
+    {
+        NewGame(Levels(("level_00A", PatrolLevel + "12,4")));
         var guard = Unit("guard");
         var ud = guard.unitDatas;
         Assert.True(Until(() => ud.targetTile != null, 150));
@@ -123,5 +125,18 @@ unit guard sentry enemy 9 2 patrol=12,4
         Assert.Null(ud.targetTile);
         Assert.Equal(new[] { Tile(12, 4) }, ud.attractionTiles);
         Assert.Empty(ud.attractionTilesBackup);
+    }
+
+    [Fact]
+    public void ASentryThatPicksThePatrolTileItStandsOnStartsItsPatrolOver()
+    {
+        // the patrol tile is the sentry's own; its idle count is run down so that its first look picks it
+        NewGame(Levels(("level_00A", PatrolLevel + "9,2")), () => B.Set(Unit("guard").unitAI, "attractAttemptCounter", 1));
+        var guard = Unit("guard");
+        Assert.True(Until(() => (int)B.Get(guard.unitAI, "attractAttemptCounter") != 1, 10));   // picked at its first look
+        Assert.Same(Tile(9, 2), guard.Tile);
+        Do("wait 12");
+        Assert.True(guard.unitDatas.targetTile == null, "the sentry keeps its patrol target while standing on it");
+        Assert.Equal(new[] { Tile(9, 2) }, guard.unitDatas.attractionTiles);
     }
 }

@@ -105,9 +105,11 @@ unit vessel errand neutral 3 2
         Do("act 2 3 MoveTileUp");
         Assert.Equal(0f, Tile(2, 3).tileDatas.Y);
         Assert.Equal(2f, Tm.EnergyCur);
+        Assert.Contains("not enough resources", Dm.messageStack[0].message);
+        CloseMessages();
 
         Tm.EnergyCur = 3;
-        System.Console.WriteLine("DBG1 " + Do("act 2 3 MoveTileUp") + HostGame.Show().Split('\n').Where(l => l.Contains("DEBUG") || l.Contains("energy") || l.Contains(" 2 3 ")).Aggregate("", (a, b) => a + "\n" + b));
+        Do("act 2 3 MoveTileUp");
         Assert.Equal(1f, Tile(2, 3).tileDatas.Y);
         Assert.Equal(1f, Tm.EnergyCur);
     }

@@ -43,15 +43,16 @@ item trap energyTrap 2 4
         Assert.Equal(20f, Tm.teamDatas.energyCur);
         Assert.Equal(10, Cells(Gm.uIRessourcesAmount, "eGridCur"));
 
-        // the trap drains to 0, and 0 ends the game
+        // with 3 left, the trap's first bite (4) stops at 0, and 0 ends the game at once
+        Tm.EnergyCur = 3;
         var team = Tm.teamDatas;
         Walk(2, 4);
-        Assert.True(Until(() => EngineHost.LoadedScenes.Contains("gameover"), 15));
         Assert.Equal(0f, team.energyCur);
+        Assert.True(Until(() => EngineHost.LoadedScenes.Contains("gameover"), 0.2f));
     }
 
     [Fact]
-    public void APluginIsCollectedThenPluggedIntoACompanionAndUnplugged()
+    public void CollectedPluginsWaitUnassignedUntilOneIsPluggedIntoASlotThenUnplugged()
     {
         NewGame(Levels(("level_00A", @"
 map
@@ -62,28 +63,30 @@ b0 b0 b0 b0
 end
 spawn 1 1
 unit mate companion player 1 2
-item bp_repair blueprint 2 1 bp=repair
+item bp_repair_1 blueprint 2 1 bp=repair
+item bp_repair_2 blueprint 2 0 bp=repair
 ")));
         var mate = Unit("mate");
         Walk(2, 1);
-        var plugin = Assert.Single(Tm.teamDatas.collectedPlugins);
-        Assert.Equal(ItemBlueprint.BlueprintType.repair, plugin.type);
-        Assert.Null(plugin.unitId);
         CloseMessages();
+        Walk(2, 0);
+        var plugins = Tm.teamDatas.collectedPlugins;
+        Assert.Equal(new[] { ItemBlueprint.BlueprintType.repair, ItemBlueprint.BlueprintType.repair }, plugins.Select(p => p.type));
+        Assert.All(plugins, p => Assert.Null(p.unitId));
+        Assert.Equal(2, Tm.GetAvailableCollectedItem());
 
-        // the vessels.config panel: the companion's first empty slot, then the plugin offered there
-        Assert.Equal("", Do("click ConfigButton", "wait 0.5", "click Plug1Empty", "click repair"));
-        Assert.Equal(ItemBlueprint.BlueprintType.repair, mate.unitDatas.pluginsActive[0]);
-        Assert.Equal("mate", plugin.unitId);
+        // the vessels.config panel: the companion's second slot, then a repair plugin offered there
+        Assert.Equal("", Do("click ConfigButton", "wait 0.5", "click Plug2Empty", "click repair", "wait 0.1"));
+        Assert.Equal(new[] { ItemBlueprint.BlueprintType.none, ItemBlueprint.BlueprintType.repair }, mate.unitDatas.pluginsActive);
+        Assert.Equal(new[] { "mate", null }, plugins.Select(p => p.unitId));
         Assert.Equal(1f, mate.HealStrength);
-        Do("wait 0.1");
-        Assert.Equal("PlugRight2(Clone)", Assert.Single(mate.unitMesh.plugSlotRight.Cast<Transform>()).name);
+        Assert.Equal("PlugLeft2(Clone)", Assert.Single(mate.unitMesh.plugSlotLeft.Cast<Transform>()).name);
 
-        // remove, confirm: the slot empties, the plugin is gone from the collection, the empty plug shows
-        Assert.Equal("", Do("click Plug1", "click Del", "click Confirm", "wait 0.1"));
-        Assert.Equal(ItemBlueprint.BlueprintType.none, mate.unitDatas.pluginsActive[0]);
-        Assert.Empty(Tm.teamDatas.collectedPlugins);
+        // remove, confirm: the slot empties, its plugin leaves the collection, the other stays free, the empty plug shows
+        Assert.Equal("", Do("click Plug2", "click Del", "click Confirm", "wait 0.1"));
+        Assert.Equal(ItemBlueprint.BlueprintType.none, mate.unitDatas.pluginsActive[1]);
+        Assert.Null(Assert.Single(plugins).unitId);
         Assert.Equal(0f, mate.HealStrength);
-        Assert.Equal("PlugRight0(Clone)", Assert.Single(mate.unitMesh.plugSlotRight.Cast<Transform>()).name);
+        Assert.Equal("PlugLeft0(Clone)", Assert.Single(mate.unitMesh.plugSlotLeft.Cast<Transform>()).name);
     }
 }

@@ -37,12 +37,16 @@ public static class TestGame
         return done();
     }
 
-    /// <summary>Landing -> new game -> a save name -> the opening level played, its opening messages closed.</summary>
-    public static void NewGame(string levelsDir = null)
+    /// <summary>
+    /// Landing -> new game -> a save name -> the opening level played, its opening messages closed. Whatever
+    /// <paramref name="loaded"/> does runs while the opening messages still hold the game.
+    /// </summary>
+    public static void NewGame(string levelsDir = null, Action loaded = null)
     {
         Start(levelsDir);
         Assert.Equal("", Do("click NewGame", "type tester"));
         Assert.True(Until(() => Gm && Gm.selectedUnit && Dm.messageBoxIsOn), "the level did not load");
+        loaded?.Invoke();
         CloseMessages();
         WaitLevel(SaveManager.Sm.saveGameData.curLevelName);
     }
