@@ -42,6 +42,13 @@ public class UnitMovement : MonoBehaviour
     {
         thisUnit.InitiateDownTime(thisUnit.unitAI.actionDelayValue[UnitAI.ActionDelayType.MOVE]);
 
+        // Already there: the move ends at once.
+        if (target == thisUnit.Tile)
+        {
+            thisUnit.unitAI.CheckMoveEndTile();
+            return 0;
+        }
+
         // Full path, then cut to MoveDistance: the search's own range cut can miss tiles that the
         // move pass called reachable. A path that ends elsewhere than the target is not taken.
         List<MapManager.GraphItem> path = MapManager.Map.GetUnitPathTo(thisUnit, target, true, false, IsMoving);
