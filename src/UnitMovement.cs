@@ -127,14 +127,14 @@ public class UnitMovement : MonoBehaviour
         IsMoving = false;
         thisUnit.unitAI.CheckMoveEndTile();
 
-        // The ring offered nothing while moving.
-        if (GameManager.Gm.selectedUnit == thisUnit)
-        {
-            CanvasManager.Can.overActionMenu.ResetMenu();
-        }
-
-        // Last: an item can take the unit out of the level or destroy it.
         thisUnit.CheckItemCollision();
+
+        // The ring offered nothing while moving, and a pickup may have changed what the unit can
+        // do; a unit that an item took out of the level is left alone.
+        if (GameManager.Gm.selectedUnit == thisUnit && thisUnit.gameObject.activeSelf)
+        {
+            GameManager.Gm.StoreAllTileActions();
+        }
     }
 
     /// <summary>

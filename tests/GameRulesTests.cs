@@ -121,14 +121,17 @@ unit vessel errand neutral 3 2
         Assert.Equal(0f, Tm.teamDatas.nodeUpgradeConvert);
         Assert.Empty(Actions(3, 2));
 
-        // blueprints: lifting tiles, then control with a companion slot opened by the first one; moving is free
-        Walk(1, 2);
-        Assert.Equal(1f, Tm.teamDatas.nodeUpgradeMoveTile);
-        CloseMessages();
+        // blueprints: control with a companion slot opened by the first one, then lifting tiles, offered on
+        // arrival; moving is free
         Walk(2, 2);
         Assert.Equal(1f, Tm.teamDatas.nodeUpgradeConvert);
         Assert.Equal(1, Tm.CompanionSlots);
         CloseMessages();
+        Walk(1, 2);
+        Assert.Equal(1f, Tm.teamDatas.nodeUpgradeMoveTile);
+        Assert.Contains(UnitAction.ActionType.Movetile, Actions(2, 3));
+        CloseMessages();
+        Walk(2, 2);
         Assert.Equal(20f, Tm.EnergyCur);
 
         // lift up and down: two steps each way, 2 energy each
