@@ -963,7 +963,7 @@ public class GameManager : MonoBehaviour
     /// Levels only the BLUE neighbours to the target's height, converted from world Y into step
     /// units by tileStep.
     /// </summary>
-    private void FlattenTile(Tile tile)
+    public void FlattenTile(Tile tile)
     {
         foreach (Tile curtile in tile.neighbours)
         {

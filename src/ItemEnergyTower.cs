@@ -32,6 +32,9 @@ public class ItemEnergyTower : MonoBehaviour
     [SerializeField] private bool towerIsActive;
     [SerializeField] private List<bool> pathActive = new List<bool>();
 
+    // The global flag this tower sets.
+    protected virtual string MainKeyLabel => "mainKeyActiveEnergy";
+
     private void OnDisable() {
         if(ActiovationCoroutine != null) { StopCoroutine(ActiovationCoroutine); }
     }
@@ -59,8 +62,8 @@ public class ItemEnergyTower : MonoBehaviour
 
             // The saved flag already being true means activation was seen before, so the camera
             // animation is skipped.
-            if(!SaveManager.Sm.GetGlobalDataItem("mainKeyActiveEnergy").isActive){
-                SaveManager.Sm.GetGlobalDataItem("mainKeyActiveEnergy").isActive = true;
+            if(!SaveManager.Sm.GetGlobalDataItem(MainKeyLabel).isActive){
+                SaveManager.Sm.GetGlobalDataItem(MainKeyLabel).isActive = true;
                 // activation animation
                 if(ActiovationCoroutine != null) { StopCoroutine(ActiovationCoroutine); }
                 ActiovationCoroutine = ActiveStateAnim();
@@ -92,7 +95,7 @@ public class ItemEnergyTower : MonoBehaviour
         rotatingLightOn.SetActive(isOn);
         towerIsActive = isOn;
         topLight.SetActive(isOn);
-        SaveManager.Sm.GetGlobalDataItem("mainKeyActiveEnergy").isActive = isOn;
+        SaveManager.Sm.GetGlobalDataItem(MainKeyLabel).isActive = isOn;
     }
 
     public IEnumerator ActiveStateAnim()

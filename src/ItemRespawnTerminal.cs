@@ -44,14 +44,13 @@ public class ItemRespawnTerminal : MonoBehaviour
         unitsLost.Remove(echo);
         echo.wounds = 0;
         echo.pluginsActive = new ItemBlueprint.BlueprintType[2];
+        echo.TileRef = tile;
 
-        GameObject unitObj = Instantiate(GameManager.Gm.prefab_unit, tile.transform.position, Quaternion.identity);
-        unitObj.transform.SetParent(GameManager.Gm.unitsCont.transform);
-        unitObj.SetActive(true);
-
-        Unit unit = unitObj.GetComponent<Unit>();
-        unit.unitDatas = echo;
-        unit.InitUnit(echo.unitId);
+        // Placed as a saved unit is, as the last child of UnitsCont.
+        UnitsManager.Um.InstantiateSavedUnits(new List<UnitDatas> { echo });
+        Transform unitsCont = GameManager.Gm.unitsCont.transform;
+        Unit unit = unitsCont.GetChild(unitsCont.childCount - 1).GetComponent<Unit>();
+        unit.InitUnit();
         unit.isLive = true;
 
         TeamManager.Tm.teamDatas.cells--;

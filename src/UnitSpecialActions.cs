@@ -28,19 +28,10 @@ public class UnitSpecialActions : MonoBehaviour
         return false;
     }
 
-    /// <summary>
-    /// Levels the blue neighbours to the bug's tile, converted from world Y into steps as
-    /// GameManager's FlattenTile does. The caller has started the down time.
-    /// </summary>
+    // The caller has started the down time.
     public void GiantBugAlignTile()
     {
-        foreach (Tile tile in thisUnit.Tile.neighbours)
-        {
-            if (tile.tileDatas.tileType == Tile.TileType.BLUE)
-            {
-                tile.SetStepLevel(thisUnit.Tile.tileDatas.Y / MapManager.Map.tileStep, true);
-            }
-        }
+        GameManager.Gm.FlattenTile(thisUnit.Tile);
     }
 
     /// <summary>
