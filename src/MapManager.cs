@@ -591,10 +591,11 @@ public class MapManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Floors the straight-line distance, so 2.9 becomes 2.
+    /// Floors the straight-line distance in steps of 1.8 (the widest neighbour spacing), so it
+    /// never exceeds the cost left.
     /// </summary>
     private int TileDistHeuristic(Vector3 a, Vector3 b){ // use for pathfinding
-        return Mathf.FloorToInt(Vector3.Distance(a, b));
+        return Mathf.FloorToInt(Vector3.Distance(a, b) / 1.8f);
     }
 
     [Serializable]

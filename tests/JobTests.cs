@@ -178,11 +178,11 @@ public class JobTests
         Assert.Equal(2, H(6, 1));
         Assert.Equal(13f, Energy);
 
-        // recharge at the resource point, vessel_1 picks flatten on the way, the node swaptile; vessel_1 takes both
+        // recharge at the resource point, the node picks flatten and swaptile; vessel_1 takes both
         Assert.Equal("", Do(C(A2a.Skip(1).ToArray(), A2b, "act 1 5")));
         Assert.True(Until(() => Energy == 20, 20));
         CloseMessages();
-        Assert.Equal("", Do(C("act 4 4", "wait 1.5", Sp(4), "click ConfigButton", "wait 0.5", "click vessel_1/Plug1Empty",
+        Assert.Equal("", Do(C("act 1 4", "wait 1.5", Sp(4), "act 4 4", "wait 1.5", Sp(4), "click ConfigButton", "wait 0.5", "click vessel_1/Plug1Empty",
             "click flatten", "wait 0.5", "click vessel_1/Plug2Empty", "click swaptile", "wait 0.5", "click ConfigButton", "wait 1", "key 2")));
         Assert.Same(Tile(3, 4), Unit("vessel_1").Tile);
 

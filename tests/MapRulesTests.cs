@@ -6,13 +6,13 @@ using static TestGame;
 public class MapRulesTests
 {
     // The node starts at 5 1 with a wall (column 6, rows 0-2) on its right, a pillar five steps high at 4 1
-    // and a tile two steps high at 5 0. A vessel stands on a pillar at 12 1, a cell always in view at 13 5.
+    // and a tile two steps high at 5 0, 3 2 and 4 2 one step high. A vessel stands on a pillar at 12 1, a cell always in view at 13 5.
     const string Level = @"
 map
 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0
 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0
 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0
-b0 b0 b0 b0 b0 b0 k0 b0 b0 b0 b0 b0 b0 b0
+b0 b0 b0 b1 b1 b0 k0 b0 b0 b0 b0 b0 b0 b0
 b0 b0 b0 b0 b5 b0 k0 b0 b0 b0 b0 b0 w3 b0
 b0 b0 b0 b0 b0 b2 k0 b0 b0 b0 b0 b0 b0 b0
 end
@@ -42,6 +42,12 @@ item far_cell cell 13 5 visible
         Assert.Contains(UnitAction.ActionType.Move, Actions(5, 0));
         Assert.NotEqual(Tile(4, 1), Map.GetUnitPathTo(node, Tile(4, 1), true).Last().tile);
         Assert.DoesNotContain(UnitAction.ActionType.Move, Actions(4, 1));
+
+        // the straight line to 2 4 crosses 4 2 and 3 2: the path takes the flat detour, at the cost the move pass offers
+        var detour = Map.GetUnitPathTo(node, Tile(2, 4));
+        Assert.Equal(new[] { Tile(5, 1), Tile(5, 2), Tile(4, 3), Tile(3, 3), Tile(2, 4) }, detour.Select(p => p.tile));
+        Assert.Equal(4f, detour.Last().dist);
+        Assert.Contains(UnitAction.ActionType.Move, Actions(2, 4));
 
         // a far tile: the ranged search stops within MoveDistance, the full one gets there
         var ranged = Map.GetUnitPathTo(node, Tile(11, 1)).Last();
