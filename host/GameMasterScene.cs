@@ -198,6 +198,7 @@ public static class GameMasterScene
         Btn("ExitToTitle", mainMenu, "exit to title", mmObj.GetComponent<MasterManager>(), "GameExit", null);
         Btn("QuitGame", mainMenu, "quit", mmObj.GetComponent<MasterManager>(), "GameQuit", null);
         Btn("Preferences", mainMenu, "preferences", can, "DisplayPrefsMenu", null);
+        Btn("MenuBack", mainMenu, "back", can, "ButtonCallMenu", null);
     }
 
     /// <summary>A HUD panel button: its click plays the button's own animation, then calls the panel switch.</summary>

@@ -190,7 +190,7 @@ public class CanvasManager : MonoBehaviour
         {
             Destroy(child.gameObject);
         }
-        UpdateTeamCardNums();
+        StartCoroutine(DelayedUpdateTeamCardNums());
     }
 
     public void DisableTeamCard(GameObject unitObj)

@@ -433,7 +433,6 @@ public class OverActionMenu : MonoBehaviour
         // on execute l'action sélectionné
         if(unitAction != null)
         {
-            AlertMessage();    
             if(unitAction.actionType != UnitAction.ActionType.None) AudioManager.Am.PlayUnitAct();
             GameManager.Gm.currentUnitAction = unitAction;
             GameManager.Gm.ValidAction();

@@ -209,6 +209,7 @@ public class SaveManager : MonoBehaviour {
         if (isSavedLevel)
         {
             MapManager.Map.MapLoadData(curSavedLevel.levelTiles);
+            curSavedLevel.levelTiles = SaveTiles();
             ItemsManager.Im.ItemsLoadData(curSavedLevel.levelItems);
         }
         else

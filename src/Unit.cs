@@ -1263,12 +1263,11 @@ public class Unit : MonoBehaviour
     }
 
     /// <summary>
-    /// Nothing here stops wounds going below zero, and the colour resets only when wounds reach
-    /// exactly 0.
+    /// Wounds stop at 0, where the colour resets.
     /// </summary>
     public void HealUnit(float val)
     {
-        Wounds -= val;
+        Wounds = Mathf.Max(0, Wounds - val);
         if (Wounds == 0)
         {
             healthImage.color = new Color32(43, 134, 166, 140);

@@ -175,7 +175,7 @@ b0 b0 b0 b0 b0 w3
 b0 b0 b0 b0 b0 b0
 end
 spawn 1 1
-unit medic companion player 2 2 plugins=repair,none
+unit medic companion player 2 2 plugins=repair,repair
 unit tank companion player 3 2 plugins=protect,protect wounds=3
 unit tech companion player 1 3 plugins=swaptile,flatten
 unit hacker companion player 4 1 plugins=hack,decoy
@@ -188,12 +188,16 @@ unit vessel errand neutral 5 1
             .Select(s => (GameObject)B.Get(s, "hits")).Single(h => h.GetComponent<Text>().text == "3");
         Assert.Equal(3f / 7, hits.transform.GetChild(0).GetComponent<Image>().fillAmount, 3);
 
-        // repair: +1 life per repair plugin, 2 energy; the wound marker is a share of the whole life
+        // repair: +1 life per repair plugin down to no wound, 2 energy; the wound marker is a share of the whole life
         Select(Unit("medic"));
         Do("act 3 2 Repair");
-        Assert.Equal(2f, tank.Wounds);
+        Assert.Equal(1f, tank.Wounds);
         Assert.Equal(18f, Tm.EnergyCur);
-        Assert.Equal(100f * 2 / 7, ((GameObject)B.Get(tank, "woundsMarker")).GetComponent<RectTransform>().sizeDelta.x, 3);
+        Assert.Equal(100f * 1 / 7, ((GameObject)B.Get(tank, "woundsMarker")).GetComponent<RectTransform>().sizeDelta.x, 3);
+        Do("wait 2", "act 3 2 Repair");
+        Assert.Equal(0f, tank.Wounds);
+        Assert.Equal(new Color32(43, 134, 166, 140), (Color32)tank.healthImage.color);
+        Tm.EnergyCur = 18;  // the actions below start from one repair's cost
 
         // swap a blue tile to white (8), then flatten around 0 5: its blue neighbours take its height, not the white one (3)
         Select(Unit("tech"));

@@ -206,6 +206,7 @@ public class JobTests
         Assert.Same(v1, Tm.unitDictPlayer["vessel_1"]);
         Assert.True(v1.StickyAi);
         Assert.Equal(15f, Energy);
+        Assert.Equal(new[] { Msg("303"), Msg("115") }, Dm.currentLogs.Where(m => new[] { "113", "303", "115" }.Select(Msg).Contains(m)));
         foreach (var (cmd, follows) in new[] { ("act 5 1 UnfollowAll", false), ("act 5 1 FollowAll", true),
                      ("key 2", true), ("act 6 2 Unfollow", false), ("act 6 2 Follow", true) })
         {
@@ -298,7 +299,7 @@ public class JobTests
         Do("act 6 2 Convert");                      // convert costs 5: refused
         Assert.Equal(Unit.UnitFaction.neutral, Unit("vessel_1").unitDatas.unitFaction);
         Assert.Equal(e, Energy);
-        Assert.Equal(Msg("309"), Dm.messageStack[0].message);
+        Assert.Equal(new[] { Msg("309"), Msg("113") }, Dm.messageStack.Take(2).Select(m => m.message));
         CloseMessages();
 
         Assert.Equal("", Do("act 4 3", "wait 1.5", "act 1 5"));
@@ -438,6 +439,11 @@ public class JobTests
         Assert.Equal("", Do("click MenuButton", "wait 1"));
         Assert.Equal(CanvasManager.PanelType.Menu, can.currentPanelType);
         Assert.Equal(1f, can.mainMenuCanvasGroup.alpha);
+        Assert.NotEqual("", Do("click MenuButton"));     // hidden while the menu is open; its back button closes it
+        Assert.Equal("", Do("click MenuBack", "wait 1"));
+        Assert.Equal(CanvasManager.PanelType.None, can.currentPanelType);
+        Assert.Equal("", Do("click MenuButton", "wait 1"));
+        Assert.Equal(CanvasManager.PanelType.Menu, can.currentPanelType);
         Assert.Equal("", Do("click Preferences", "wait 0.5", "click PrefsBack", "wait 0.5", "click restart"));
         WaitLevel("level_00A");
         Assert.Same(Tile(1, 1), Node.Tile);         // back at the level start, from the save
