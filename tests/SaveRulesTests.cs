@@ -31,6 +31,13 @@ spawn 1 0 from=level_00A
 item portal_00B_00A portal 2 1 to=level_00A
 ";
 
+    /// <summary>The companion through the portal first, then the node.</summary>
+    static void Leave(int c, int r)
+    {
+        Do("key 2", "act " + c + " " + r, "wait 2", "key 1");
+        Walk(c, r);
+    }
+
     [Fact]
     public void EachLevelKeepsOneSnapshotAndARevisitFindsItAsItWasLeft()
     {
@@ -48,8 +55,7 @@ item portal_00B_00A portal 2 1 to=level_00A
         Do("act 0 0 Convert");
         CloseMessages();
         Do("act 0 0 MoveTileDown");
-        Do("key 2", "act 2 2", "wait 2", "key 1");
-        Walk(2, 2);
+        Leave(2, 2);
         WaitLevel("level_00B");
         Assert.Equal(new[] { "level_00A" }, Sm.saveGameData.savedLevels.Select(l => l.levelName));
         Assert.Equal(new[] { "level_00B" }, Sm.GetSaveLevel("level_00A").levelPath);
@@ -60,10 +66,9 @@ item portal_00B_00A portal 2 1 to=level_00A
         Assert.Equal(1, ((System.Collections.Generic.List<GameObject>)B.Get(card, "nums")).FindIndex(n => n.activeSelf));
         Do("key 2");
         Assert.Same(mate, Gm.selectedUnit);
-        Do("key 1", "act " + Cell(mate.Tile) + " Disband");
 
         // back in A: at the spawn for B, the tile still lifted, the blueprint still gone, the upgrade kept
-        Walk(2, 1);
+        Leave(2, 1);
         WaitLevel("level_00A");
         Assert.Same(Tile(3, 1), Node.Tile);
         Assert.Equal(1f, Tile(0, 2).tileDatas.Y);
@@ -83,11 +88,11 @@ item portal_00B_00A portal 2 1 to=level_00A
         Do("act 4 2 MoveTileUp");
 
         // and out again: still one snapshot per level
-        Walk(2, 2);
+        Leave(2, 2);
         WaitLevel("level_00B");
         Assert.Equal(new[] { "level_00A", "level_00B" }, Sm.saveGameData.savedLevels.Select(l => l.levelName).OrderBy(n => n));
         Assert.Equal(1f, Sm.GetSaveLevel("level_00A").levelTiles.Single(t => t.tileId == "Tile_0_2").Y);
-        Walk(2, 1);
+        Leave(2, 1);
         WaitLevel("level_00A");
         Assert.Equal((1f, 1f), (Tile(0, 2).tileDatas.Y, Tile(4, 2).tileDatas.Y));
     }
