@@ -36,8 +36,8 @@ public class ActionButton : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
     private IEnumerator fadeLabelCoroutine;
 
     /// <summary>
-    /// Checks every 0.5 s and shows the label only if the pointer is still over. Each enter starts
-    /// a new loop, and all of them stop once the label is shown.
+    /// Checks every 0.5 s and shows the label only if the pointer is still over. Each enter stops
+    /// the previous loop and starts a new one, which stops once the label is shown.
     /// </summary>
     IEnumerator DisplayLabel()
     {
@@ -60,6 +60,7 @@ public class ActionButton : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
         EnableRessBg();
         transform.DOScale(1.1f, 0.3f).SetEase(Ease.OutCubic);
 
+        if (fadeLabelCoroutine != null) StopCoroutine(fadeLabelCoroutine);
         fadeLabelCoroutine = DisplayLabel();
         StartCoroutine(fadeLabelCoroutine);
     }

@@ -220,6 +220,7 @@ public class DialogboxManager : MonoBehaviour
     [SerializeField] private Text messageboxText;
     [SerializeField] private Text closeAlertText;
     public bool messageBoxIsOn;
+    private bool messageBoxPaused;
 
     /// <summary>
     /// Fading and pausing happen only on the transition into the box. Consecutive freezer messages
@@ -238,6 +239,7 @@ public class DialogboxManager : MonoBehaviour
         {
             // Pauses only when not already paused, so an existing pause is left as it is.
             GameManager.Gm.SetActivePause (true);
+            messageBoxPaused = true;
         }
         // Makes the first click in ClickPrompt finish the typing rather than advance.
         promptIsPrinting = true;
@@ -259,17 +261,17 @@ public class DialogboxManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Clears the message flag and unpauses whenever the game is paused at this point, whoever set
-    /// the pause.
+    /// Clears the message flag and lifts the pause only if the box set it.
     /// </summary>
     public void CloseMessageBox ()
     {
         AudioManager.Am.StopTextPrompt();
         GameManager.Gm.gameHasMessageOn = false;
-        if (GameManager.Gm.gameIsPaused)
+        if (GameManager.Gm.gameIsPaused && messageBoxPaused)
         {
             GameManager.Gm.SetActivePause (false);
         }
+        messageBoxPaused = false;
         messageboxText.text = "";
         FadeMessageCanvasOut ();
         messageBoxIsOn = false;

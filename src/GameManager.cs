@@ -738,13 +738,14 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Any queued action of the same actor is dropped before resolving, so the new order supersedes
-    /// it.
+    /// Any queued action of the same actor is dropped first, so the new order supersedes it. While
+    /// paused the action is queued instead of resolved.
     /// </summary>
     public void ValidAction()
     {
         DeletePreviousAction(currentUnitAction.actor);
-        ResolveAction(currentUnitAction);
+        if (gameIsPaused) storedActions.Add(currentUnitAction);
+        else ResolveAction(currentUnitAction);
         ResetAction();        
     }
 

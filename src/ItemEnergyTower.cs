@@ -87,10 +87,10 @@ public class ItemEnergyTower : MonoBehaviour
 
     private void SetStateImmediately(bool isOn)
     {
-        // Zero-duration tweens snap the icon to full alpha and scale, including when switching
-        // off.
-        elementPictCanvasGroup.DOFade(1, 0f);
-        elementPictRectTransform.DOScale(1f, 0f);
+        // Zero-duration tweens snap the icon to full alpha and scale, or back to hidden when
+        // switching off.
+        elementPictCanvasGroup.DOFade(isOn ? 1 : 0, 0f);
+        elementPictRectTransform.DOScale(isOn ? 1f : 0.5f, 0f);
         rotatingLightOff.SetActive(!isOn);
         rotatingLightOn.SetActive(isOn);
         towerIsActive = isOn;

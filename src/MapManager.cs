@@ -464,8 +464,8 @@ public class MapManager : MonoBehaviour
 
     /// <summary>
     /// Grows outward from the tile in order of cost (StepCheck) until limit tiles have been
-    /// collected. A tile keeps the cost it had when first found. A limit of 0 returns an empty
-    /// list.
+    /// collected. A tile still queued takes the cheaper cost when another route reaches it. A limit
+    /// of 0 returns an empty list.
     /// </summary>
     public List<Tile> GetNthTilesFromPoints(Tile tile, int limit, bool spawnTest = false)
     {
@@ -502,12 +502,20 @@ public class MapManager : MonoBehaviour
 
             foreach (Tile neighbour in u.tile.neighbours)
             {
+                float tili = u.dist + StepCheck(u.tile, neighbour);
+                float tiliPath = u.distAbs + 1;
                 bool isInTilenPossRemain = false;
                 foreach (GraphItem t in tilesPossible)
                 {
                     if (t.tile == neighbour)
                     {
                         isInTilenPossRemain = true;
+                        // A tile already queued takes the cheaper cost.
+                        if (tili < t.dist)
+                        {
+                            t.dist = tili;
+                            t.distAbs = tiliPath;
+                        }
                         break;
                     }
                 }
@@ -516,8 +524,6 @@ public class MapManager : MonoBehaviour
                     && !tileChecked.Contains(neighbour)
                     && !isInTilenPossRemain
                 ){
-                    float tili = u.dist + StepCheck(u.tile, neighbour);
-                    float tiliPath = u.distAbs + 1;
                     tilesPossible.Add(new GraphItem(neighbour, tili, tiliPath, null));
                 }
             }
@@ -527,7 +533,7 @@ public class MapManager : MonoBehaviour
 
     /// <summary>
     /// Returns the cost from sourceTile to targetTile, or -1 once the cheapest open tile already
-    /// costs more than distMax. absolutePath makes every step cost 1.
+    /// costs more than distMax or the target cannot be reached. absolutePath makes every step cost 1.
     /// </summary>
     public float GetTilesDistance(Tile sourceTile, int distMax, Tile targetTile, bool absolutePath = false)
     {
@@ -568,16 +574,20 @@ public class MapManager : MonoBehaviour
            
             foreach (Tile neighbour in u.tile.neighbours)
             {
-                if (!GraphTileItemIsInList(tileChecked, neighbour) && !GraphTileItemIsInList(tilesPossibl, neighbour))
+                if (!GraphTileItemIsInList(tileChecked, neighbour))
                 {
                     dist = absolutePath ? distReal + 1f : distReal + StepCheck(u.tile, neighbour);
 
-                    tilesPossibl.Add(new GraphTileItem(neighbour, dist));
+                    // A tile already queued takes the cheaper cost.
+                    GraphTileItem queued = tilesPossibl.Find(item => item.tile == neighbour);
+                    if (queued == null) tilesPossibl.Add(new GraphTileItem(neighbour, dist));
+                    else if (dist < queued.dist) queued.dist = dist;
                 }
             }
             
         }
-        return distReal;
+        // The open tiles can run out before the target is reached.
+        return GraphTileItemIsInList(tileChecked, targetTile) ? distReal : -1;
     }
     private bool GraphTileItemIsInList(List<GraphTileItem> l, Tile t){
         foreach (GraphTileItem item in l)

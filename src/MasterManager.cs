@@ -48,7 +48,7 @@ public class MasterManager : MonoBehaviour
 
     public void FadeAndLoadScene (string sceneName)
     {
-        // Calls are ignored only while a Fade coroutine is in progress.
+        // Calls are ignored while a fade or a scene switch is in progress.
         if (!isFading)
         {
             StartCoroutine(FadeAndSwitchScenes(sceneName));
@@ -62,6 +62,8 @@ public class MasterManager : MonoBehaviour
     IEnumerator FadeAndSwitchScenes (string sceneName)
     {
         yield return StartCoroutine(Fade(1f));
+        // Fade cleared the flag; the switch keeps it until the fade back in ends.
+        isFading = true;
         
         BeforeSceneUnload(sceneName);
 

@@ -440,8 +440,8 @@ public class OverActionMenu : MonoBehaviour
         else
         {
             // Reached whenever no action remains, so with a Select default targetTile must still
-            // hold a unit id present in unitListGlobal.
-            if(defaultActionType == UnitAction.ActionType.Select &&  UnitsManager.Um.unitListGlobal[targetTile.UnitId] != GameManager.Gm.selectedUnit)
+            // hold a unit id present in unitListGlobal. A release in the abort zone selects nothing.
+            if(defaultActionType == UnitAction.ActionType.Select && pointerAbordCg.alpha == 0f && UnitsManager.Um.unitListGlobal[targetTile.UnitId] != GameManager.Gm.selectedUnit)
             {
                 EventManager.SelectUnit(UnitsManager.Um.unitListGlobal[targetTile.UnitId]);
             }

@@ -32,10 +32,13 @@ public class PrefsMenu : MonoBehaviour
         int xPos = 0;
         int yPos = 0;
         int idPos = 0;
+        Resolution lastListed = new Resolution();
         foreach (var resolution in resolutions)
         {
             // NOT THE BEST WAY TO DO THIS...
-            if(resolution.width > 1200){
+            // A size listed again at another refresh rate gets no second button.
+            if(resolution.width > 1200 && (resolution.width != lastListed.width || resolution.height != lastListed.height)){
+                lastListed = resolution;
 
                 // Three buttons per row at x 0, 120 and 240; the fourth starts a new row at x 0.
                 if(idPos%3==0){

@@ -113,8 +113,8 @@ public class SaveManager : MonoBehaviour {
         // Read by TeamManager.InstantiateTeamUnits to choose the spawn point whose fromLevelID
         // matches this level.
         saveGameData.previousLevel = levelName;
-        // A new list is made, but the GlobalDataItem objects inside are shared with curGlobalData.
-        saveGameData.globalData = new List<GlobalDataItem>(curGlobalData);
+        // Copies of the items, so later changes to curGlobalData do not alter the save.
+        saveGameData.globalData = curGlobalData.ConvertAll(item => new GlobalDataItem(item.label, item.isActive));
     }
 
     public SaveLevel CreateNewSavedLevel(string levelName)

@@ -123,6 +123,8 @@ public class TeamUnitCard : MonoBehaviour
         
 
         lifeContainer.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -7.5f);
+        // The shield row follows the last life pip slot.
+        shieldsContainer.GetComponent<RectTransform>().anchoredPosition = new Vector2(totalLifePoints * 14 + 4, -7.5f);
         int incre = 0;
         // Lays pips out left to right, 14 units apart: 4 pips sit at x 0, 14, 28, 42. Children
         // pending destruction are still counted this frame.
@@ -296,6 +298,8 @@ public class TeamUnitCard : MonoBehaviour
                 selectedLineSeq = DOTween.Sequence();
                 selectedLineSeq.Append(selectLineCanvasGroup.DOFade(0, 0.2f).SetEase(Ease.OutCubic));
                 selectedLineSeq.Join(selectLineRectTransform.DOLocalMoveX(0, 0.2f).SetEase(Ease.OutCubic));
+                // Brings the numbers back when the card lost its active state while hovered.
+                selectedLineSeq.Join(numsCanvasGroup.DOFade(1, 0.2f).SetEase(Ease.OutCubic));
             }
         }
     }

@@ -86,13 +86,15 @@ public class TileInteract : MonoBehaviour
     }
 
     /// <summary>
-    /// Both sequences are killed and then appended to. alert switches the highlight to orange
-    /// instead of teal.
+    /// Both sequences are killed and started anew. alert switches the highlight to orange instead
+    /// of teal.
     /// </summary>
     public void UiSelectionTile(bool show, bool alert)
     {
         seqOver.Kill();
         seqReach.Kill();
+        seqOver = DOTween.Sequence();
+        seqReach = DOTween.Sequence();
         if (show)
         {
             if(alert)
@@ -115,6 +117,7 @@ public class TileInteract : MonoBehaviour
     public void UiReachableTile(bool show)
     {
         seqReach.Kill();
+        seqReach = DOTween.Sequence();
         // Runs if either reference exists, so a missing image with a rect present still reaches
         // the color tween.
         if(reachableImage != null || reachableRect)

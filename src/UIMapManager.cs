@@ -231,10 +231,9 @@ public class UIMapManager : MonoBehaviour
             go.GetComponent<Text>().text = "none";
         }
 
-        // Integer division runs before Mathf.Floor. For example, 5 team entries give (5 - 1) / 4 =
-        // 1, and 18 + 60 * 2 = 138. Unlike the other two columns, this one subtracts 1, so 4
-        // entries still fit in one 78-wide slot.
-        currentMainContWidth = (int)(18f + (60f * (Mathf.Floor((TeamManager.Tm.unitDictPlayer.Count - 1) / 4) + 1)));
+        // Integer division runs before Mathf.Floor. The node gets no label, so 6 team entries are
+        // 5 names: (6 - 2) / 4 = 1, and 18 + 60 * 2 = 138; 4 names still fit in one 78-wide slot.
+        currentMainContWidth = (int)(18f + (60f * (Mathf.Floor((TeamManager.Tm.unitDictPlayer.Count - 2) / 4) + 1)));
 
         foreach (Transform child in savedLabelCont)
         {
@@ -256,9 +255,9 @@ public class UIMapManager : MonoBehaviour
         }
 
 
-        // For example, 4 saved units give 4 / 4 + 1 = 2 slots, so the width is 138. With 0 units
-        // the width is 78, which leaves room for the "none" label.
-        savedMainContWidth = (int)(18f + (60f * (Mathf.Floor(savedUnitList.Count / 4) + 1)));
+        // For example, 5 saved units give 4 / 4 + 1 = 2 slots, so the width is 138. With 0 to 4
+        // units the width is 78, which leaves room for the "none" label.
+        savedMainContWidth = (int)(18f + (60f * (Mathf.Floor((savedUnitList.Count - 1) / 4) + 1)));
 
         foreach (Transform child in lostLabelCont)
         {
@@ -279,7 +278,7 @@ public class UIMapManager : MonoBehaviour
             go.GetComponent<Text>().text = "none";
         }
 
-        lostMainContWidth = (int)(18f + (60f * (Mathf.Floor(lostUnitList.Count / 4) + 1)));
+        lostMainContWidth = (int)(18f + (60f * (Mathf.Floor((lostUnitList.Count - 1) / 4) + 1)));
 
         // Columns are chained left to right with a 24-unit gap. Lost sits after the current and
         // saved widths, for example 138 + 24 + 78 + 24 = 264.

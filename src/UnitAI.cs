@@ -148,19 +148,25 @@ public class UnitAI : MonoBehaviour
 				actionTilesOutput.Add(new UnitActionInRange(current.tile, current.dist, current.distAbs, UnitActionInRange.ActionType.DecoyAttraction));
 			}
 
-			// A tile's cost is fixed when it is first queued and never relaxed later, so a cheaper
-			// route found afterwards does not lower it.
+			// A tile still queued takes the cheaper cost when a later route reaches it.
 			testedTiles.Add(current.tile);
 			potentialTiles.Remove(current);
 
 			foreach(Tile neighbour in currentTile.neighbours)
 			{
+				float newDist = current.dist + MapManager.Map.UnitStepCheck(current.tile, neighbour, thisUnit);
+				float newDistAbs = current.distAbs + 1f;
 				bool inPotential = false;
 				foreach (MapManager.GraphItem potential in potentialTiles)
 				{
 					if (potential.tile == neighbour)
 					{
 						inPotential = true;
+						if (newDist < potential.dist)
+						{
+							potential.dist = newDist;
+							potential.distAbs = newDistAbs;
+						}
 						break;
 					}
 				}
@@ -169,8 +175,6 @@ public class UnitAI : MonoBehaviour
 				// this scan.
 				if (!testedTiles.Contains(neighbour) && !inPotential && !neighbour.blocking)
 				{
-					float newDist = current.dist + MapManager.Map.UnitStepCheck(current.tile, neighbour, thisUnit);
-					float newDistAbs = current.distAbs + 1f;
 					potentialTiles.Add(new MapManager.GraphItem(neighbour, newDist, newDistAbs, null));
 				}
 			}
@@ -204,6 +208,10 @@ public class UnitAI : MonoBehaviour
 		if (curDist < thisUnit.TechDistance)
 		{
 			curDist = thisUnit.TechDistance;
+		}
+		if (curDist < thisUnit.HackDistance)
+		{
+			curDist = thisUnit.HackDistance;
 		}
 
 		Item curItem = null;
@@ -744,6 +752,11 @@ public class UnitAI : MonoBehaviour
 			}
 			thisUnitMovement.MoveUnitTo(moveTarget);
 			GameManager.Gm.UpdateUnitsRelations();
+		}
+		// Nothing to do: wait, so that the next look can decide again.
+		else
+		{
+			thisUnit.InitiateDownTime(actionDelayValue[ActionDelayType.DEFAULT]);
 		}
 	}
 

@@ -48,6 +48,7 @@ public class InfoUnitCard : MonoBehaviour
         textName.GetComponent<UITypeWriter>().InputText = unit.UnitName;
         if (unit.unitDatas.unitFaction == Unit.UnitFaction.enemy) textName.color = new Color(1, 0.419f, 0.419f, 1);
         if (unit.unitDatas.unitFaction == Unit.UnitFaction.neutral) textName.color = new Color(0.505f, 0.419f, 1, 1);
+        if (unit.unitDatas.unitFaction == Unit.UnitFaction.player) textName.color = Color.white;
 
         textType.text = "";
         switch (unit.unitDatas.unitType)

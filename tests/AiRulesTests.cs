@@ -42,15 +42,13 @@ unit guard sentry enemy 1 4
     public void ASentryTriesAgainOnAUnitAsStrongAsItsShotWithoutHurtingIt()
     {
         // a walled lane: the node at the bottom, the shield companion (protect 2 + base 1 = the sentry's 3; scout lets
-        // it keep the node in sight 7 tiles away) and the sentry above it, room to wander behind the sentry
+        // it keep the node in sight 7 tiles away) and the sentry above it at the end of the lane; below the shield a
+        // rise of three steps, so the sentry has no tile to step to
         NewGame(Levels(("level_00A", @"
 map
 k0 b0 k0
 k0 b0 k0
-k0 b0 k0
-k0 b0 k0
-k0 b0 k0
-k0 b0 k0
+k0 b3 k0
 k0 b0 k0
 k0 b0 k0
 k0 b0 k0

@@ -138,6 +138,9 @@ public class JobTests
             Assert.Same(Unit(id), Gm.selectedUnit);
             Assert.Equal(Cell(Unit(id).Tile), CamTile());
         }
+        // released in the ring's abort zone: nothing is selected
+        Assert.Equal("no Abort on 6 2\n", Do("key 1", "act 6 2 Abort"));
+        Assert.Same(Node, Gm.selectedUnit);
     }
 
     [Fact]
@@ -147,6 +150,11 @@ public class JobTests
         Unit node = Node, v1 = Unit("vessel_1");
         Assert.Same(Tile(4, 2), node.Tile);
         Assert.False(Tile(2, 7).isDisplayed);
+        // the reachable tiles are lit, the hovered one is highlighted
+        Assert.Equal("", Do("hover 3 3", "wait 0.3"));
+        var hl = Tile(3, 3).tileInteract;
+        Assert.Equal(new Color32(114, 172, 221, 255), (Color32)hl.reachableImage.color);
+        Assert.Equal(new Color32(80, 227, 194, 255), (Color32)hl.selectionImage.color);
         Assert.Equal("", Do("act 3 3"));
         Assert.Same(Tile(3, 3), node.Tile);
         Assert.Null(Tile(4, 2).UnitId);
@@ -521,6 +529,11 @@ item portal_end portal 2 1 end
         Assert.True(card.isSelected);
         Assert.Equal(ScanCard.ScanStatus.Red, card.scanStatus);
         Assert.False(bp.isSelected);
+        // the info card's name in red for the enemy, back to white for the node
+        var name = (Text)B.Get(CanvasManager.Can.infoUnitCard, "textName");
+        Assert.Equal(new Color(1, 0.419f, 0.419f, 1), name.color);
+        Do("hover " + Cell(Node.Tile), "wait 1");
+        Assert.Equal(Color.white, name.color);
     }
 
     // ---- the unit jobs the sample levels don't script (issue 4) ----

@@ -7,24 +7,27 @@ public class MapRulesTests
 {
     // The node starts at 5 1 with a wall (column 6, rows 0-2) on its right, a pillar five steps high at 4 1
     // and a tile two steps high at 5 0, 3 2 and 4 2 one step high. A vessel stands on a pillar at 12 1, a cell always in view at 13 5.
+    // Past a gap, a sentry prime is walled in at 16 2 with 17 2, 17 3, 16 4 and 16 3, two steps high.
     const string Level = @"
 map
-b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0
-b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0
-b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0
-b0 b0 b0 b1 b1 b0 k0 b0 b0 b0 b0 b0 b0 b0
-b0 b0 b0 b0 b5 b0 k0 b0 b0 b0 b0 b0 w3 b0
-b0 b0 b0 b0 b0 b2 k0 b0 b0 b0 b0 b0 b0 b0
+b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 . k0 k0 k0 k0
+b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 . k0 b0 k0 k0
+b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 . k0 b2 b0 k0
+b0 b0 b0 b1 b1 b0 k0 b0 b0 b0 b0 b0 b0 b0 . k0 b0 b0 k0
+b0 b0 b0 b0 b5 b0 k0 b0 b0 b0 b0 b0 w3 b0 . k0 k0 k0 k0
+b0 b0 b0 b0 b0 b2 k0 b0 b0 b0 b0 b0 b0 b0 . k0 k0 k0 k0
 end
 spawn 5 1
 unit vessel errand neutral 12 1
 item far_cell cell 13 5 visible
+unit prime sentryprime enemy 16 2
 ";
 
     [Fact]
     public void PathsGoAroundWallsAndTooHighStepsWithinTheMoveRange()
     {
-        NewGame(Levels(("level_00A", Level)));
+        System.Collections.Generic.List<UnitActionInRange> primeSees = null;
+        NewGame(Levels(("level_00A", Level)), () => primeSees = Unit("prime").unitAI.GetActionsInRange());
         var node = Node;
         Assert.Equal(4f, node.MoveDistance);
         Assert.Equal(1f, node.MoveStrength);
@@ -62,6 +65,12 @@ item far_cell cell 13 5 visible
         Assert.Null(Tile(5, 1).UnitId);
         Assert.True(Until(() => !node.unitMovement.IsMoving, 3));
         Assert.Equal(Tile(7, 1).transform.position, node.transform.position);
+
+        // costs take the cheapest route, also when a tile was first found up a step: the prime's 16 4 (first found
+        // from 16 3) costs 3, within its move, and 3 1 costs 4 from 5 0; a tile past the gap is out of reach
+        Assert.Contains(primeSees, a => a.tile == Tile(16, 4) && a.action == UnitActionInRange.ActionType.Move && a.distance == 3f);
+        Assert.Equal(4f, Map.GetTilesDistance(Tile(5, 0), 10, Tile(3, 1)));
+        Assert.Equal(-1f, Map.GetTilesDistance(Tile(5, 1), 100, Tile(16, 2)));
     }
 
     [Fact]
