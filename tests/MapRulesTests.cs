@@ -7,7 +7,7 @@ public class MapRulesTests
 {
     // The node starts at 5 1 with a wall (column 6, rows 0-2) on its right, a pillar five steps high at 4 1
     // and a tile two steps high at 5 0, 3 2 and 4 2 one step high. A vessel stands on a pillar at 12 1, a cell always in view at 13 5.
-    // Past a gap, a sentry prime is walled in at 16 2 with 17 2, 17 3, 16 4 and 16 3, two steps high.
+    // Past a gap, a sentry prime is walled in at 16 2 with 17 2, 17 3 and 16 4 level with it and 16 3 two steps high.
     const string Level = @"
 map
 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 b0 . k0 k0 k0 k0
