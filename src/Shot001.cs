@@ -32,9 +32,9 @@ public class Shot001 : MonoBehaviour
         gameObject.transform.position = posfrom + ((shielded - posfrom)/2);
         gameObject.transform.rotation = Quaternion.LookRotation(direction);
 
-        var main = ps.shape;
-        main.shapeType= ParticleSystemShapeType.Box;
-        main.scale = new Vector3(0.07f, .07f, Vector3.Distance(posfrom, shielded));
+        var shape = ps.shape;
+        shape.shapeType= ParticleSystemShapeType.Box;
+        shape.scale = new Vector3(0.07f, .07f, Vector3.Distance(posfrom, shielded));
 
         fireFx.transform.position = posfrom;
         impactFx.transform.position = shielded;

@@ -151,18 +151,18 @@ public class Unit : MonoBehaviour
     public string GetUnitScanNote()
     {
         // returns unit note
-        string unitScanLabel = "";
+        string unitScanNote = "";
         switch (unitDatas.unitType)
         {
             case UnitType.errand:
-                unitScanLabel = "Connect to control";
+                unitScanNote = "Connect to control";
                 break;
 
             default:
-                unitScanLabel = "";
+                unitScanNote = "";
                 break;
         }
-        return unitScanLabel;
+        return unitScanNote;
     }
 
 
@@ -627,9 +627,9 @@ public class Unit : MonoBehaviour
     {
 
         // Stops the tracked effect coroutines when the unit is destroyed.
-        if (convertCoroutine != null)
+        if (upgradeCoroutine != null)
         {
-            StopCoroutine(convertCoroutine);
+            StopCoroutine(upgradeCoroutine);
         }
 
         if (disbandCoroutine != null)
@@ -667,8 +667,8 @@ public class Unit : MonoBehaviour
         energyCost[UnitAction.ActionType.Follow] = 0f;
         energyCost[UnitAction.ActionType.Unfollow] = 0f;
 
-        mainContTransform = transform.Find("MainContainer").transform;
-        meshContTransform = mainContTransform.Find("MeshContainer").transform;
+        mainContTransform = transform.Find("MainContainer");
+        meshContTransform = mainContTransform.Find("MeshContainer");
         chargingParticules.SetActive(false);
         unitDatas.unitName = gameObject.name;
 
@@ -1583,7 +1583,7 @@ public class Unit : MonoBehaviour
 
     #region VFX params handling    
 
-    IEnumerator convertCoroutine;
+    IEnumerator upgradeCoroutine;
     IEnumerator disbandCoroutine;
 
     /// <summary>
@@ -1592,13 +1592,13 @@ public class Unit : MonoBehaviour
     /// </summary>
     public void DisplayUpgradeEffect()
     {
-        if (convertCoroutine != null)
+        if (upgradeCoroutine != null)
         {
-            StopCoroutine(convertCoroutine);
+            StopCoroutine(upgradeCoroutine);
         }
-        convertCoroutine = DisplayUpgradeEffectCoroutine();
+        upgradeCoroutine = DisplayUpgradeEffectCoroutine();
 
-        StartCoroutine(convertCoroutine);
+        StartCoroutine(upgradeCoroutine);
     }
 
     public IEnumerator DisplayUpgradeEffectCoroutine()

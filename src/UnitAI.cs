@@ -470,23 +470,23 @@ public class UnitAI : MonoBehaviour
 
 		while (followers.Count > 0)
 		{
-			Unit maxViewDist = null;
-			float high = Mathf.Infinity;
+			Unit minViewUnit = null;
+			float lowestViewDist = Mathf.Infinity;
 			foreach (Unit follower in followers)
 			{
 				// Using <= makes the last unit with the smallest view distance win ties, so
 				// runningList ends sorted by ascending ViewDistance.
-				if (follower.ViewDistance <= high)
+				if (follower.ViewDistance <= lowestViewDist)
 				{
-					maxViewDist = follower;
-					high = follower.ViewDistance;
+					minViewUnit = follower;
+					lowestViewDist = follower.ViewDistance;
 				}
 			}
 
-			if (maxViewDist != null)
+			if (minViewUnit != null)
 			{
-				followers.Remove(maxViewDist);
-				runningList.Add(maxViewDist);
+				followers.Remove(minViewUnit);
+				runningList.Add(minViewUnit);
 			}
 		}
 

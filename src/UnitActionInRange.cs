@@ -20,11 +20,11 @@ public class UnitActionInRange
 		DecoyAttraction
 	}
 
-	public UnitActionInRange(Tile _tile, float _distance, float _distanceAbs, ActionType a)
+	public UnitActionInRange(Tile _tile, float _distance, float _distanceAbs, ActionType _action)
 	{
 		tile = _tile;
 		distance = _distance;
 		distanceAbs = _distanceAbs;
-		action = a;
+		action = _action;
 	}
 }

@@ -87,8 +87,7 @@ public class UnitDatas
 			{
 				// When tile is null, it is looked up again from the stored world position using x
 				// and z.
-				Vector3 vector = tilePosition;
-				tile = MapManager.Map.GetTileAt(vector.x, vector.z);
+				tile = MapManager.Map.GetTileAt(tilePosition.x, tilePosition.z);
 			}
 			return tile;
 		}
