@@ -143,7 +143,7 @@ public class GameManager : MonoBehaviour
         SetUpTrigger();
         SetUpItems();
         UnitsManager.Um.SetUpUnits();
-        EventManager.SelectUnit(TeamManager.Tm.unitDictPlayer[TeamManager.Tm.teamDatas.unitNodeId].GetComponent<Unit>());
+        EventManager.SelectUnit(TeamManager.Tm.unitDictPlayer[TeamManager.Tm.teamDatas.unitNodeId]);
 
         // setup base buff
         UpdateUnitsRelations(false);
@@ -249,8 +249,8 @@ public class GameManager : MonoBehaviour
     /// </summary>
     public List<Unit> TestTeamLinks(Unit testedUnit, Tile testedTile)
     {
-        List<Unit> linkedUnit = new List<Unit>();
-        List<Unit> remainingUnit = new List<Unit>();
+        List<Unit> unlinkedUnits = new List<Unit>();
+        List<Unit> linkedUnits = new List<Unit>();
 
         Tile curTileA;
         Tile curTileB;
@@ -261,11 +261,11 @@ public class GameManager : MonoBehaviour
             {
                 if (unit.unitDatas.unitType == Unit.UnitType.node)
                 {
-                    remainingUnit.Add(unit);
+                    linkedUnits.Add(unit);
                 }
                 else
                 {
-                    linkedUnit.Add(unit);
+                    unlinkedUnits.Add(unit);
                 }
             }
         }
@@ -275,30 +275,30 @@ public class GameManager : MonoBehaviour
         while (unitIsLinked)
         {
             unitIsLinked = false;
-            for (int i = 0; i < linkedUnit.Count(); i++)
+            for (int i = 0; i < unlinkedUnits.Count(); i++)
             {
-                curTileA = linkedUnit[i].Tile;
+                curTileA = unlinkedUnits[i].Tile;
 
-                for (int j = 0; j < remainingUnit.Count(); j++)
+                for (int j = 0; j < linkedUnits.Count(); j++)
                 {
-                    curTileB = remainingUnit[j].Tile;
+                    curTileB = linkedUnits[j].Tile;
 
                     // Substitutes the hypothetical tile for the tested unit on whichever side of
                     // the pair it appears.
-                    if (linkedUnit[i].unitDatas.unitId == testedUnit.unitDatas.unitId)
+                    if (unlinkedUnits[i].unitDatas.unitId == testedUnit.unitDatas.unitId)
                     {
                         curTileA = testedTile;
                     }
-                    else if (remainingUnit[j].unitDatas.unitId == testedUnit.unitDatas.unitId)
+                    else if (linkedUnits[j].unitDatas.unitId == testedUnit.unitDatas.unitId)
                     {
                         curTileB = testedTile;
                     }
 
-                    if (MapManager.Map.GetTilesDistance(curTileA, linkedUnit[i].ViewDistance, curTileB, false) > 0)
+                    if (MapManager.Map.GetTilesDistance(curTileA, unlinkedUnits[i].ViewDistance, curTileB, false) > 0)
                     {
                         unitIsLinked = true;
-                        remainingUnit.Add(linkedUnit[i]);
-                        linkedUnit.RemoveAt(i);
+                        linkedUnits.Add(unlinkedUnits[i]);
+                        unlinkedUnits.RemoveAt(i);
                         // The list was just modified, so the break restarts the scan on a fresh
                         // pass. Continuing the for loop would skip the element that shifted into
                         // index i.
@@ -308,7 +308,7 @@ public class GameManager : MonoBehaviour
             }
         }
 
-        return linkedUnit;
+        return unlinkedUnits;
     }
 
     /// <summary>
@@ -394,7 +394,7 @@ public class GameManager : MonoBehaviour
         }
 
         bool canStillLink = true;
-        float pathActionCount = 0;
+        float moveDelay = 0;
 
         // First pass: companions link in distance order while the closest linked unit is within
         // their view distance. The pass stops at the first companion that cannot link, and sticky
@@ -494,8 +494,8 @@ public class GameManager : MonoBehaviour
                     // The delay accumulates, so successive movers start 0.1 to 0.3 later than the
                     // previous one rather than all at once. For example, three movers could start
                     // at 0.2, 0.4 and 0.65.
-                    pathActionCount += Random.Range(0.1f, 0.3f);
-                    curLinkedUnit.unitMovement.MoveUnitTo(testMove, pathActionCount);
+                    moveDelay += Random.Range(0.1f, 0.3f);
+                    curLinkedUnit.unitMovement.MoveUnitTo(testMove, moveDelay);
                 }
 
                 canStillLink = true;
@@ -1022,7 +1022,7 @@ public class GameManager : MonoBehaviour
 
         if (selectedUnit != null)
         {
-            DeletePreviousAction(selectedUnit.GetComponent<Unit>());
+            DeletePreviousAction(selectedUnit);
         }
     }
 

@@ -342,22 +342,22 @@ public class MapManager : MonoBehaviour
 
                 foreach (Tile neighbour in u.neighbours)
                 {
-                    float tili = dist[u] + 1;
-                    if (tili < dist[neighbour])
+                    float newDist = dist[u] + 1;
+                    if (newDist < dist[neighbour])
                     {
-                        dist[neighbour] = tili;
+                        dist[neighbour] = newDist;
                         prevTile[neighbour] = u;
                     }
                 }
             }
         }
 
-        Tile A = target;
+        Tile pathTile = target;
 
-        while (A != null)
+        while (pathTile != null)
         {
-            path.Add(A);
-            A = prevTile[A];
+            path.Add(pathTile);
+            pathTile = prevTile[pathTile];
         }
         path.Reverse();
         // Drops the source tile.
@@ -429,7 +429,7 @@ public class MapManager : MonoBehaviour
         }
 
         Vector2 viewerPosition;
-        Tile tileChecked;
+        Tile viewerTile;
 
         foreach (KeyValuePair<string, Unit> character in TeamManager.Tm.unitDictPlayer)
         {
@@ -437,10 +437,10 @@ public class MapManager : MonoBehaviour
                 // Straight-line radius with no line-of-sight test: ViewDistance 3 gives 5.4 world
                 // units, about three vertical neighbour steps.
                 float viewMaxDist = character.Value.ViewDistance * 1.8f; // 1.8 is the size of Y when X is 1.5
-                tileChecked = character.Value.Tile;
+                viewerTile = character.Value.Tile;
                 foreach (Tile tile in mapTiles)
                 {
-                    viewerPosition = new Vector2(tileChecked.transform.position.x, tileChecked.transform.position.z);
+                    viewerPosition = new Vector2(viewerTile.transform.position.x, viewerTile.transform.position.z);
 
                     Vector2 tilePosition = new Vector2(tile.transform.position.x, tile.transform.position.z);
 
@@ -502,19 +502,19 @@ public class MapManager : MonoBehaviour
 
             foreach (Tile neighbour in u.tile.neighbours)
             {
-                float tili = u.dist + StepCheck(u.tile, neighbour);
-                float tiliPath = u.distAbs + 1;
-                bool isInTilenPossRemain = false;
+                float newDist = u.dist + StepCheck(u.tile, neighbour);
+                float newDistAbs = u.distAbs + 1;
+                bool isQueued = false;
                 foreach (GraphItem t in tilesPossible)
                 {
                     if (t.tile == neighbour)
                     {
-                        isInTilenPossRemain = true;
+                        isQueued = true;
                         // A tile already queued takes the cheaper cost.
-                        if (tili < t.dist)
+                        if (newDist < t.dist)
                         {
-                            t.dist = tili;
-                            t.distAbs = tiliPath;
+                            t.dist = newDist;
+                            t.distAbs = newDistAbs;
                         }
                         break;
                     }
@@ -522,9 +522,9 @@ public class MapManager : MonoBehaviour
                 if (
                     !returnedTiles.Contains(neighbour)
                     && !tileChecked.Contains(neighbour)
-                    && !isInTilenPossRemain
+                    && !isQueued
                 ){
-                    tilesPossible.Add(new GraphItem(neighbour, tili, tiliPath, null));
+                    tilesPossible.Add(new GraphItem(neighbour, newDist, newDistAbs, null));
                 }
             }
         }

@@ -42,8 +42,8 @@ public class TeamDatas
         clonedDatas.collectedPlugins = new List<PluginCollectedItem>();
         foreach (PluginCollectedItem pluginItem in collectedPlugins)
         {
-            PluginCollectedItem clonedUnitDatas = pluginItem.Clone();
-            clonedDatas.collectedPlugins.Add(clonedUnitDatas);
+            PluginCollectedItem clonedPlugin = pluginItem.Clone();
+            clonedDatas.collectedPlugins.Add(clonedPlugin);
         }
         clonedDatas.stickyGroupAi = stickyGroupAi;
 
@@ -259,8 +259,8 @@ public class TeamManager : MonoBehaviour {
         {
             // Node blueprints upgrade the node unit at once; other blueprints become unassigned
             // plugins for the team screen.
-            unitDictPlayer[teamDatas.unitNodeId].GetComponent<Unit>().NodeUpgrade(blueprint);
-            unitDictPlayer[teamDatas.unitNodeId].GetComponent<Unit>().blinkNewSkill = true;
+            unitDictPlayer[teamDatas.unitNodeId].NodeUpgrade(blueprint);
+            unitDictPlayer[teamDatas.unitNodeId].blinkNewSkill = true;
         }
         else
         {
@@ -279,11 +279,11 @@ public class TeamManager : MonoBehaviour {
         // slotIndex stays -1 and that is passed on.
         if (slotIndex < 0)
         {
-            if (unitDictPlayer[unitId].GetComponent<Unit>().unitDatas.pluginsActive[0] == ItemBlueprint.BlueprintType.none)
+            if (unitDictPlayer[unitId].unitDatas.pluginsActive[0] == ItemBlueprint.BlueprintType.none)
             {
                 slotIndex = 0;
             }
-            else if (unitDictPlayer[unitId].GetComponent<Unit>().unitDatas.pluginsActive[1] == ItemBlueprint.BlueprintType.none)
+            else if (unitDictPlayer[unitId].unitDatas.pluginsActive[1] == ItemBlueprint.BlueprintType.none)
             {
                 slotIndex = 1;
             }
@@ -367,11 +367,11 @@ public class TeamManager : MonoBehaviour {
     public void UpdateTeamStatsDisplay()
     {
         //CLEAR
-        foreach (Transform child in teamStatsDisplayListCont.gameObject.transform) { Destroy(child.gameObject); }
+        foreach (Transform child in teamStatsDisplayListCont.transform) { Destroy(child.gameObject); }
         
         //NODE
         GameObject playerStatsNode = Instantiate(playerStatsPrefab);
-        playerStatsNode.transform.SetParent(teamStatsDisplayListCont.gameObject.transform, false);
+        playerStatsNode.transform.SetParent(teamStatsDisplayListCont.transform, false);
         playerStatsNode.GetComponent<UIUnitStatsGp>().UpdateStats( unitDictPlayer[ teamDatas.unitNodeId ] );
 
         //ALL UNITS
@@ -381,7 +381,7 @@ public class TeamManager : MonoBehaviour {
             if(unit.Key != teamDatas.unitNodeId)
             {
                 GameObject playerStats = Instantiate(playerStatsPrefab);
-                playerStats.transform.SetParent(teamStatsDisplayListCont.gameObject.transform, false);
+                playerStats.transform.SetParent(teamStatsDisplayListCont.transform, false);
                 playerStats.GetComponent<UIUnitStatsGp>().UpdateStats(unit.Value);
                 compUnitCount++;
             }
@@ -393,21 +393,21 @@ public class TeamManager : MonoBehaviour {
             for (int i = 0; i < teamDatas.companionSlots - compUnitCount; i++)
             {
                 GameObject playerStats = Instantiate(playerStatsEmptyPrefab);
-                playerStats.transform.SetParent(teamStatsDisplayListCont.gameObject.transform, false);
+                playerStats.transform.SetParent(teamStatsDisplayListCont.transform, false);
             }
         }
 
 
         //COLLECTED PLUGINS
         //CLEAR
-        foreach (Transform child in teamStatsDisplayPlugCont.gameObject.transform) { Destroy(child.gameObject); }
+        foreach (Transform child in teamStatsDisplayPlugCont.transform) { Destroy(child.gameObject); }
         // Only unassigned plugins are listed for assignment.
         foreach (PluginCollectedItem pluginItem in teamDatas.collectedPlugins)
         {
             if (pluginItem.unitId == null)
             {
                 GameObject pluginCont = Instantiate(unassignedPluginPrefab);
-                pluginCont.transform.SetParent(teamStatsDisplayPlugCont.gameObject.transform, false);
+                pluginCont.transform.SetParent(teamStatsDisplayPlugCont.transform, false);
                 pluginCont.GetComponent<UIPluginForAssignCont>().PluginItem = pluginItem;
             }
         }

@@ -147,14 +147,13 @@ public class Tile : MonoBehaviour
         else
             tileDatas.Y += MapManager.Map.SetYWorldCoord(amount); //On assigne la d différence des valeurs des tileIndex de départ et d'arrivée
         
-        Vector3 newPos = new Vector3(transform.position.x, tileDatas.Y, transform.position.z);
-        desiredPosition = newPos;
+        desiredPosition = new Vector3(transform.position.x, tileDatas.Y, transform.position.z);
         GetComponent<TileAudio>().PlayMove();
         
 		/*trying to trigger energy and entropy path connection when a tile is moved*/
 		if(itemId != null)
 		{
-			Item currentItem = GameManager.Gm.itemList[itemId].GetComponent<Item>();
+			Item currentItem = GameManager.Gm.itemList[itemId];
 			if(currentItem.itemDatas.itemType == ItemDatas.ItemType.energypath)
             {
 				currentItem.GetComponent<ItemEnergyPath>().CheckConnection();
@@ -182,7 +181,7 @@ public class Tile : MonoBehaviour
 	{
 		if(itemId != null)
 		{
-			Item item = GameManager.Gm.itemList[itemId].GetComponent<Item>();
+			Item item = GameManager.Gm.itemList[itemId];
 			// A wall (strength 100) stays blocking whatever the item says.
 			if(movetileStrength < 100)
 				blocking = item.blocking;
@@ -258,7 +257,7 @@ public class Tile : MonoBehaviour
     public Item GetTileItem()
     {
         if(itemId != null)
-            return GameManager.Gm.itemList[itemId].GetComponent<Item>();
+            return GameManager.Gm.itemList[itemId];
         else
             return null;
     }
