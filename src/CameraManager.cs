@@ -112,8 +112,7 @@ public class CameraManager : MonoBehaviour
         // SetExternalTarget only holds while nothing is selected.
         if (GameManager.Gm.selectedUnit != null && GameManager.Gm.selectedUnit.Tile != null)
         {
-            Vector3 rfpPosition = GameManager.Gm.selectedUnit.Tile.transform.position;
-            SetExternalTarget(rfpPosition);
+            SetExternalTarget(GameManager.Gm.selectedUnit.Tile.transform.position);
         }
 
         // Request the interpolation

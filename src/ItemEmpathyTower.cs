@@ -109,10 +109,9 @@ public class ItemEmpathyTower : MonoBehaviour
         // pathActive needs an entry per path index; a shorter inspector list throws here.
         if(id >= 0){pathActive[id] = b;}
         for (int i = 0; i < path.Count; i++){
-            var itm = path[i];
             // Every item of the path is switched together with no stagger, unlike the
             // source-driven energy and entropy paths.
-            itm.thisItem.UseItem(b, 0);
+            path[i].thisItem.UseItem(b, 0);
         }
 
         totalActivePaths = 0;

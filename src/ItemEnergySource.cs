@@ -22,9 +22,8 @@ public class ItemEnergySource : MonoBehaviour
         // Cleared each run so a tile is visited at most once per walk, which also stops loops
         // between neighbours.
         tilesChecked.Clear();
-        bool p = true;
         tilesChecked.Add(tile);
-        CheckNeighbours(tile, p, 0);
+        CheckNeighbours(tile, true, 0);
     }
 
     private void CheckNeighbours(Tile t, bool p, float delay){        
@@ -38,11 +37,11 @@ public class ItemEnergySource : MonoBehaviour
                     if(tile.GetTileItem().GetComponent<ItemEnergyPath>().pathSource == gameObject){                        
                         // A piece stays powered only if its step up or down is under 1 and every
                         // earlier piece was powered; one break unpowers the rest of that branch.
-                        bool b = Mathf.Abs(t.tileDatas.Y - tile.tileDatas.Y) < 1f & p;
-                        tile.GetTileItem().UseItem(b, delay);
+                        bool powered = Mathf.Abs(t.tileDatas.Y - tile.tileDatas.Y) < 1f & p;
+                        tile.GetTileItem().UseItem(powered, delay);
                         // Each step adds 0.1 s, so the fifth piece along reacts 0.4 s after the
                         // first.
-                        CheckNeighbours(tile, b, delay + 0.1f);
+                        CheckNeighbours(tile, powered, delay + 0.1f);
                     }
                 }
             }

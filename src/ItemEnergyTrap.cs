@@ -63,8 +63,7 @@ public class ItemEnergyTrap : MonoBehaviour
     // sounds handling
     public void PlayCollectingSound(){
         // Small random pitch so repeated plays don't sound identical.
-        float p = Random.Range(0.95f, 1.05f);
-        chargingSound.pitch = p;
+        chargingSound.pitch = Random.Range(0.95f, 1.05f);
         chargingSound.Play();
     }
 

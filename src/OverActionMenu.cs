@@ -769,10 +769,10 @@ public class OverActionMenu : MonoBehaviour
                     // Rotates each button by the same fan angle in degrees (60 per step, 1.0472
                     // rad being the same step), opposite in sign to the radian angle because Z
                     // rotation runs counter-clockwise. With 3 buttons this gives -60, 0 and +60.
-                    float angle2 = - 60 * (btnActiveList.Count - 1) / 2 - 60 * -btnIndex;
-                    btnActiveList[btnIndex].transform.localEulerAngles = new Vector3(0,0,angle2); 
+                    float rotationZ = - 60 * (btnActiveList.Count - 1) / 2 - 60 * -btnIndex;
+                    btnActiveList[btnIndex].transform.localEulerAngles = new Vector3(0,0,rotationZ); 
                     // Counter-rotates the icon so it stays upright while its button is tilted.
-                    btnActiveList[btnIndex].GetComponent<OverActionButton>().ico.transform.localEulerAngles = new Vector3(0,0,-angle2);       
+                    btnActiveList[btnIndex].GetComponent<OverActionButton>().ico.transform.localEulerAngles = new Vector3(0,0,-rotationZ);       
                 }
             }
             
@@ -863,7 +863,7 @@ public class OverActionMenu : MonoBehaviour
             {
                 // Cost is looked up by action type, so every type reaching here must be a key in
                 // energyCost.
-                eTxt.text = GameManager.Gm.selectedUnit.GetComponent<Unit>().energyCost[unitAction.actionType].ToString();
+                eTxt.text = GameManager.Gm.selectedUnit.energyCost[unitAction.actionType].ToString();
             }
 
 
@@ -875,7 +875,7 @@ public class OverActionMenu : MonoBehaviour
             eBgRight.DOFillAmount(Mathf.Clamp(0.5f / (TeamManager.Tm.teamDatas.energyCur / GameManager.Gm.selectedUnit.energyCost[unitAction.actionType]),0,0.5f),0.2f).SetEase(Ease.OutCubic);
             // Colour comes from the same energy test as affordability, red when the team cannot
             // pay.
-            if(!GameManager.Gm.TestRessourcesEnergy(GameManager.Gm.selectedUnit.gameObject.GetComponent<Unit>(), unitAction.actionType))
+            if(!GameManager.Gm.TestRessourcesEnergy(GameManager.Gm.selectedUnit, unitAction.actionType))
             {
                 eBgLeft.color = new Color32(255,0,0,125);
                 eBgRight.color = new Color32(255,0,0,125); 

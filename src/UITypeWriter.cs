@@ -64,8 +64,8 @@ public class UITypeWriter : MonoBehaviour
     {
         if (printing) {
             // With 40 characters and 25% progress, the first 10 characters are shown.
-            int tI = (int)(inputText.Length * textPercentage);
-            string textPrint = inputText.Substring(0, tI);
+            int shownLength = (int)(inputText.Length * textPercentage);
+            string textPrint = inputText.Substring(0, shownLength);
 
             bool foundBg = false;
             int bgBeggin = -1;
@@ -119,14 +119,14 @@ public class UITypeWriter : MonoBehaviour
                         }
                     }
                     
-                    // if one foundBg closing tag exist
+                    // if one bg closing tag exist
                     if (bgCloseBeggin == -1) {
                         // The closing tag is appended so the shown slice stays balanced, e.g. a
                         // colour tag around part-typed text.
                         bgClosingText = inputText.Substring(bgEndTag, closeBgEndTag - bgEndTag + 1);
                         textPrint +=  bgClosingText;
                     } 
-                    // if multiple foundBg closing tag
+                    // if multiple bg closing tag
                     else {
                         bgClosingText = inputText.Substring(bgCloseBeggin, closeBgEndTag - bgCloseBeggin + 1);
                         textPrint = inputText.Substring(0, bgCloseBeggin) + bgClosingText;
